@@ -1,0 +1,30 @@
+using Newtonsoft.Json;
+
+namespace AlriRa.QCloud.TIM.Friendship
+{
+    /// <summary>
+    /// The overrides only attach the friend-profile JSON names. The values are still stored by
+    /// KeyedValue.
+    /// </summary>
+    public sealed class CustomFriendProfileInfo : KeyedValue
+    {
+        [JsonProperty("friend_profile_custom_string_info_key")]
+        public override string Key
+        {
+            get => base.Key;
+            protected set => base.Key = value;
+        }
+
+        [JsonProperty("friend_profile_custom_string_info_value")]
+        public override string Value
+        {
+            get => base.Value;
+            protected set => base.Value = value;
+        }
+
+        public CustomFriendProfileInfo(string key, string value)
+            : base(key, value)
+        {
+        }
+    }
+}

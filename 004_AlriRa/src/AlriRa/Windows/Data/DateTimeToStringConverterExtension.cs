@@ -1,0 +1,55 @@
+using System;
+using System.Globalization;
+
+namespace AlriRa.Windows.Data
+{
+    /// <summary>
+    /// <see cref="DateTime"/> 和当前时间比较后的显示值。
+    /// </summary>
+    public sealed class DateTimeToStringConverterExtension : ValueConverterExtension
+    {
+        /// <inheritdoc/>
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is DateTime time)
+            {
+                TimeSpan offset = DateTime.Now - time;
+                // Under 12 hours a relative text is shown; from 12 hours on, a clock time is
+                // shown.
+                if (offset.TotalDays < 0.5)
+                {
+                    if (offset.TotalHours < 1d)
+                    {
+                        if (offset.TotalMinutes < 1d)
+                        {
+                            // Seconds is a component, not a total, so 90 seconds falls to the
+                            // minute branch and reads "1 分钟前".
+                            return string.Format("{0} 秒前", offset.Seconds);
+                        }
+                        return string.Format("{0} 分钟前", offset.Minutes);
+                    }
+                    return string.Format("{0} 小时前", offset.Hours);
+                }
+                string result;
+                switch (offset.Days)
+                {
+                    case 0:
+                        // Days is 0 for anything from 12 to 24 hours old, even when that time was
+                        // on the previous calendar day. "hh" is a 12-hour clock with no AM/PM
+                        // mark.
+                        result = time.ToString("今天 hh:mm", CultureInfo.InvariantCulture);
+                        break;
+                    case 1:
+                        result = time.ToString("昨天 hh:mm", CultureInfo.InvariantCulture);
+                        break;
+                    default:
+                        result = time.ToString("MM/dd hh:mm", CultureInfo.InvariantCulture);
+                        break;
+                }
+                return result;
+            }
+            // Any value that is not a DateTime, null included, shows "-".
+            return "-";
+        }
+    }
+}
