@@ -44,7 +44,7 @@ namespace AlriRa.Live.IM
             TIManager.MessageReceived -= TIManager_MessageReceived;
         }
 
-        private static void TIManager_MessageReceived(object sender, ReadOnlyCollection<Message> e)
+        private static void TIManager_MessageReceived(object source, ReadOnlyCollection<Message> e)
         {
             foreach (var item in e.Where((x) => x.ConvType == ConvType.SYSTEM))
             {

@@ -432,7 +432,7 @@ namespace AlriRa.Live.Messenger
                     }
                     break;
                 case OpCode.身份:
-                    message.Sender.Role = message.Role;
+                    message.Sender?.Role = message.Role;
                     break;
             }
 

@@ -204,6 +204,7 @@ namespace System.Drawing
     }
 } // namespace System.Drawing
 
+#if !ALRIRA_COMMUNAL // the same ProcessExtensions is built from 003_AlriRa/src/System/Diagnostics/ProcessExtensions.cs
 namespace System.Diagnostics
 {
     [EditorBrowsable(EditorBrowsableState.Never)]
@@ -266,6 +267,7 @@ namespace System.Diagnostics
         }
     }
 } // namespace System.Diagnostics
+#endif
 
 namespace System.Configuration
 {

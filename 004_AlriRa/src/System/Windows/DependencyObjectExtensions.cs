@@ -62,12 +62,12 @@ public static class DependencyObjectExtensions
 
         // d is a block variable, not a lambda parameter, because it is derived from fe or fce
         // inside the body.
-        var dParameter = Expression.Variable(dpoType, "d");
-        var dpParameter = Expression.Parameter(dpType, "dp");
-        var feParameter = Expression.Parameter(feType, "fe");
-        var fceParameter = Expression.Parameter(fceType, "fce");
-        var skipStartNode = Expression.Parameter(typeof(bool), "skipStartNode");
-        var effectiveValueEntryVariable = Expression.Variable(effectiveValueEntry, "effectiveValueEntry");
+        var dParameter = System.Linq.Expressions.Expression.Variable(dpoType, "d");
+        var dpParameter = System.Linq.Expressions.Expression.Parameter(dpType, "dp");
+        var feParameter = System.Linq.Expressions.Expression.Parameter(feType, "fe");
+        var fceParameter = System.Linq.Expressions.Expression.Parameter(fceType, "fce");
+        var skipStartNode = System.Linq.Expressions.Expression.Parameter(typeof(bool), "skipStartNode");
+        var effectiveValueEntryVariable = System.Linq.Expressions.Expression.Variable(effectiveValueEntry, "effectiveValueEntry");
         var baseValueSourceInternalProperty = effectiveValueEntry.GetProperty("BaseValueSourceInternal", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
         // The third parameter of this handler is the context type whose constructor is built
         // below; the signature must keep that order.
@@ -84,33 +84,33 @@ public static class DependencyObjectExtensions
         //
         //     System.Windows.TreeWalkHelper.InvalidateOnInheritablePropertyChange(fe, fce, new context(d, dp, effectiveValueEntry, effectiveValueEntry), skipStartNode);
         // }
-        invalidateOnInheritablePropertyChangeCaller = Expression.Lambda<Action<FrameworkElement?, FrameworkContentElement?, DependencyProperty, bool>>(
-                                                                    Expression.Block(new[] { dParameter, effectiveValueEntryVariable }, // [d, effectiveValueEntry]
+        invalidateOnInheritablePropertyChangeCaller = System.Linq.Expressions.Expression.Lambda<Action<FrameworkElement?, FrameworkContentElement?, DependencyProperty, bool>>(
+                                                                    System.Linq.Expressions.Expression.Block(new[] { dParameter, effectiveValueEntryVariable }, // [d, effectiveValueEntry]
                                                                                      // d = fe ?? fce as DependencyObject;
-                                                                                     Expression.Assign(dParameter, Expression.Coalesce(feParameter, Expression.TypeAs(fceParameter, dpoType))),
+                                                                                     System.Linq.Expressions.Expression.Assign(dParameter, System.Linq.Expressions.Expression.Coalesce(feParameter, System.Linq.Expressions.Expression.TypeAs(fceParameter, dpoType))),
                                                                                      // var effectiveValueEntry = d.GetValueEntry(d.LookupEntry(dp.GlobalIndex), dp, null, FullyResolved);
-                                                                                     Expression.Assign(effectiveValueEntryVariable,
-                                                                                                       Expression.Call(dParameter,
+                                                                                     System.Linq.Expressions.Expression.Assign(effectiveValueEntryVariable,
+                                                                                                       System.Linq.Expressions.Expression.Call(dParameter,
                                                                                                                        getEffectiveValueFn!,
-                                                                                                                       Expression.Call(dParameter,
+                                                                                                                       System.Linq.Expressions.Expression.Call(dParameter,
                                                                                                                                        lookupEntryFn!,
-                                                                                                                                       Expression.MakeMemberAccess(dpParameter,
+                                                                                                                                       System.Linq.Expressions.Expression.MakeMemberAccess(dpParameter,
                                                                                                                                                                    dpType.GetProperty("GlobalIndex", BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)!)),
                                                                                                                        dpParameter,
-                                                                                                                       Expression.Constant(null, typeof(PropertyMetadata)),
-                                                                                                                       Expression.MakeMemberAccess(null,
+                                                                                                                       System.Linq.Expressions.Expression.Constant(null, typeof(PropertyMetadata)),
+                                                                                                                       System.Linq.Expressions.Expression.MakeMemberAccess(null,
                                                                                                                                                    getEffectiveValueFn.GetParameters()[3]
                                                                                                                                                                       .ParameterType.GetField("FullyResolved", BindingFlags.Static | BindingFlags.Public | BindingFlags.DeclaredOnly)!))),
                                                                                      // effectiveValueEntry.BaseValueSourceInternal = BaseValueSource.Inherited;
-                                                                                     Expression.Assign(Expression.MakeMemberAccess(effectiveValueEntryVariable, baseValueSourceInternalProperty!),
-                                                                                                       Expression.MakeMemberAccess(null,
+                                                                                     System.Linq.Expressions.Expression.Assign(System.Linq.Expressions.Expression.MakeMemberAccess(effectiveValueEntryVariable, baseValueSourceInternalProperty!),
+                                                                                                       System.Linq.Expressions.Expression.MakeMemberAccess(null,
                                                                                                                                    baseValueSourceInternalProperty!.PropertyType.GetField("Inherited", BindingFlags.Static | BindingFlags.Public | BindingFlags.DeclaredOnly)!)),
                                                                                      // handler(fe, fce, new context(d, dp, effectiveValueEntry, effectiveValueEntry), skipStartNode);
-                                                                                     Expression.Call(null,
+                                                                                     System.Linq.Expressions.Expression.Call(null,
                                                                                                      handler,
                                                                                                      feParameter,
                                                                                                      fceParameter,
-                                                                                                     Expression.New(context, dParameter, dpParameter, effectiveValueEntryVariable, effectiveValueEntryVariable),
+                                                                                                     System.Linq.Expressions.Expression.New(context, dParameter, dpParameter, effectiveValueEntryVariable, effectiveValueEntryVariable),
                                                                                                      skipStartNode)),
                                                                     "InvalidateOnInheritablePropertyChange",
                                                                     false,

@@ -272,17 +272,17 @@ namespace AlriRa.Net.Gateways
             var properties = request.GetProperties();
 
             // Both checks can match, because a timeout may be wrapped together with a request
-            // exception; properties then gain Type twice and the second Add throws.
+            // exception; Type then ends as "Failed".
             if (exception.Has<TimeoutException>())
             {
                 Analytics.TrackEvent("请求超时", properties);
-                properties.Add("Type", "Timeout");
+                properties["Type"] = "Timeout";
             }
 
             if (exception.Has<HttpRequestException>())
             {
                 Analytics.TrackEvent("请求失败", properties);
-                properties.Add("Type", "Failed");
+                properties["Type"] = "Failed";
             }
 
             // Attachments are read before the error is sent, so the request body must still be

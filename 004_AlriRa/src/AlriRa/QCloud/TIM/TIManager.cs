@@ -57,6 +57,12 @@ namespace AlriRa.QCloud.TIM
 
         public static event EventHandler<GroupTipsElem> GroupTips;
 
+        /// <summary>
+        /// Raised with each group tip, alongside <see cref="GroupTips"/>, in the shape the older
+        /// subscribers read.
+        /// </summary>
+        public static event EventHandler<Messaging.GroupNotice> GroupNotice;
+
         public static event EventHandler<ReadOnlyCollection<Message>> MessageReceived;
 
         public static event EventHandler<ReadOnlyCollection<ConvInfo>> ConversationChanged;
@@ -87,9 +93,17 @@ namespace AlriRa.QCloud.TIM
             Invoke(ConversationChanged, json_conv_array);
         }
 
+        /// <summary>
+        /// The SDK hands over an array of tips; each one is raised on its own.
+        /// </summary>
         private static void GroupTipsEvent_Callback(string json_group_tip_array, IntPtr user_data)
         {
-            Invoke(GroupTips, json_group_tip_array);
+            foreach (Newtonsoft.Json.Linq.JToken tip in json_group_tip_array.Parse<Newtonsoft.Json.Linq.JArray>() ?? new Newtonsoft.Json.Linq.JArray())
+            {
+                string json = tip.ToString(Formatting.None);
+                Invoke(GroupTips, json);
+                Invoke(GroupNotice, json);
+            }
         }
 
         /// <summary>
@@ -187,6 +201,11 @@ namespace AlriRa.QCloud.TIM
                 // result code.
                 return promise.Resolve(NativeMethods.TIMMsgSendNewMsg(convID, convType, json_msg_param, (TIMCommCallback)promise, (IntPtr)promise), nameof(NativeMethods.TIMMsgSendNewMsg));
             }
+        }
+
+        public static Task<Message> SendAsync(string convID, ConvType convType, params Elem[] elems)
+        {
+            return SendAsync(convID, convType, Priority.Normal, elems);
         }
 
         public static Task<bool> ReportReadedAsync(string convID, ConvType convType, Message message)
@@ -365,6 +384,12 @@ namespace AlriRa.QCloud.TIM
         {
             lock (callbacks)
             {
+                // Registered once until logout clears the list: a second login must not add a
+                // second receive callback, or every message would arrive twice.
+                if (callbacks.Count > 0)
+                {
+                    return;
+                }
                 // No user data is passed. The static handlers do not use it.
                 NativeMethods.TIMAddRecvNewMsgCallback(new TIMRecvNewMsgCallback(RecvNewMsg_Callback).KeepAlive(), default);
                 NativeMethods.TIMSetConvEventCallback(new TIMConvEventCallback(ConvEvent_Callback).KeepAlive(), default);

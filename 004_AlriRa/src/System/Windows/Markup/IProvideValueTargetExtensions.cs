@@ -16,7 +16,7 @@ public static class IProvideValueTargetExtensions
     /// 确定当前对象是否在当前模板中。
     /// </summary>
     /// <returns>如果当前对象在当前模板中，则为 true，否则，为 false。</returns>
-    public static bool IsInTemplate(this IProvideValueTarget service) => service?.GetType().FullName == "System.Windows.TemplateContent+ServiceProviderWrapper";
+    public static bool IsInTemplate(this IServiceProvider service) => service?.GetType().FullName == "System.Windows.TemplateContent+ServiceProviderWrapper";
 
     /// <summary>
     /// 确定服务对象的目标是否处于设计模式。

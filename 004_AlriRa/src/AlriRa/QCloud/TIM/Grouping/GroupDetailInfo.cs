@@ -40,6 +40,12 @@ namespace AlriRa.QCloud.TIM.Grouping
         [JsonProperty("group_detial_info_notification")]
         public string Notification { get; set; }
 
+        /// <summary>
+        /// The notification under its JSON name, as the older callers read it.
+        /// </summary>
+        [JsonIgnore]
+        public string group_detial_info_notification => Notification;
+
         [JsonProperty("group_detial_info_introduction")]
         public string Introduction { get; set; }
 
