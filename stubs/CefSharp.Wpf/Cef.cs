@@ -1,0 +1,43 @@
+// Stand-in for CefSharp's process-wide Cef entry points: only what a loader needs to start, query and stop it; no browser engine, no cache is written.
+namespace CefSharp
+{
+    /// <summary>Settings handed to <see cref="Cef.Initialize(CefSettings)"/>.</summary>
+    public class CefSettings
+    {
+        /// <summary>Folder the page cache would live in. Kept as given; the stand-in writes nothing there.</summary>
+        public string CachePath { get; set; }
+    }
+
+    /// <summary>Process-wide start and stop.</summary>
+    public static class Cef
+    {
+        private static readonly object gate = new();
+
+        /// <summary>True between a successful <see cref="Initialize(CefSettings)"/> and <see cref="Shutdown"/>.</summary>
+        public static bool IsInitialized { get; private set; }
+
+        /// <summary>Marks the process as initialised. Returns false if it already was, true otherwise.</summary>
+        public static bool Initialize(CefSettings settings)
+        {
+            ArgumentNullException.ThrowIfNull(settings);
+            lock (gate)
+            {
+                if (IsInitialized)
+                {
+                    return false;
+                }
+                IsInitialized = true;
+                return true;
+            }
+        }
+
+        /// <summary>Marks the process as no longer initialised; harmless when it was not.</summary>
+        public static void Shutdown()
+        {
+            lock (gate)
+            {
+                IsInitialized = false;
+            }
+        }
+    }
+}
