@@ -77,12 +77,5 @@ namespace CefSharp.Wpf
         {
             JavascriptObjectRepository.Register(name, objectToBind, flag);
         }
-
-        /// <summary>Removes whatever was bound under <paramref name="name"/> and binds <paramref name="objectToBind"/> instead.</summary>
-        public void ReregisterAsyncJsObject(string name, object objectToBind, bool flag = true)
-        {
-            JavascriptObjectRepository.UnRegister(name);
-            JavascriptObjectRepository.Register(name, objectToBind, flag);
-        }
     }
 }

@@ -36,7 +36,7 @@ namespace Microsoft.AppCenter
             }
         }
 
-        public static void TryStartAsync(string appSecret, string userID)
+        public static void TryStartAsync(string appSecret, string userID = null)
         {
             if (IsSupported)
             {
