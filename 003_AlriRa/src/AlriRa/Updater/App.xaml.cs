@@ -211,6 +211,10 @@ namespace AlriRa.Updater
 
                     Restart(state.clientInfo);
                 }
+                else
+                {
+                    Terminate($"读取更新文件列表“{config}”失败！");
+                }
             }
             catch (Exception exception)
             {

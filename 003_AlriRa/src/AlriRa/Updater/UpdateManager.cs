@@ -162,6 +162,10 @@ namespace AlriRa.Updater
                     Cleanup();
                     Restart(state.Item1);
                 }
+                else
+                {
+                    Terminate($"读取更新文件列表“{state.versionInfo.Config}”失败！");
+                }
             }
             catch (Exception ex)
             {
@@ -187,7 +191,7 @@ namespace AlriRa.Updater
             {
                 if (item.Key == "URLInfoAbout")
                 {
-                    _ = Shell.Execute("explorer", item.Value, false);
+                    Shell.Execute("explorer", item.Value, false);
                 }
             }
         }
