@@ -22,9 +22,9 @@ namespace AlriRa.Tests.Updater
             try
             {
                 File.WriteAllText(fileName, UpdateFiles);
-                using var server = new LocalServer(_ => UpdateFiles);
+                using var server = new HttpStub((200, UpdateFiles));
 
-                foreach (var source in new[] { fileName, $"{server.Prefix}update.xml" })
+                foreach (var source in new[] { fileName, $"{server.Url}update.xml" })
                 {
                     var files = UpdateFileCollection.Load(source);
 
@@ -47,13 +47,13 @@ namespace AlriRa.Tests.Updater
         [Fact]
         public async Task VersionInfo_ReadsSuccessAndErrorBodies()
         {
-            using var server = new LocalServer(path => path.EndsWith("/ok")
-                ? """{"code":200,"message":"ok","data":{"name":"2.0.1","no":21,"minNo":10,"configPath":"http://host/update.xml","location":null,"remark":"r"}}"""
-                : """{"code":200,"errcode":500,"errmsg":"bad"}""");
+            using var server = new HttpStub(
+                (200, """{"code":200,"message":"ok","data":{"name":"2.0.1","no":21,"minNo":10,"configPath":"http://host/update.xml","location":null,"remark":"r"}}"""),
+                (200, """{"code":200,"errcode":500,"errmsg":"bad"}"""));
             using var httpClient = new HttpClient();
 
-            var ok = await httpClient.GetAsync<RequestResult<VersionInfo>>($"{server.Prefix}version/latest/ok");
-            var bad = await httpClient.GetAsync<RequestResult<VersionInfo>>($"{server.Prefix}version/latest/bad");
+            var ok = await httpClient.GetAsync<RequestResult<VersionInfo>>($"{server.Url}version/latest/5");
+            var bad = await httpClient.GetAsync<RequestResult<VersionInfo>>($"{server.Url}version/latest/5");
 
             Assert.True(ok ? true : false);
             Assert.Equal(
