@@ -55,6 +55,14 @@ namespace AlriRa.Windows.Controls
             await System.Threading.Tasks.Task.Delay(Duration).ConfigureAwait(true);
             Close();
         }
+        /// <summary>
+        /// Shows the text for the default duration; the level is the kind of notice (a warning,
+        /// an error, …) as the caller's enumeration names it.
+        /// </summary>
+        public static void Show<TLevel>(string text, TLevel level) where TLevel : struct, System.Enum
+        {
+            Show(text);
+        }
         public static void Show(string text, int duration = 2048)
         {
             var dispatcher = System.Windows.Application.Current.Dispatcher;
