@@ -147,6 +147,28 @@ namespace PInvoke
             [MarshalAs(UnmanagedType.LPWStr)] public string pwszCNGExtraAlgid;
         }
 
+        /// <summary>CRYPTCATMEMBER. With &lt;HASH&gt; entries in the definition file, pwszReferenceTag is the member's hash.</summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        public struct CRYPTCATMEMBER
+        {
+            public int cbStruct;
+            [MarshalAs(UnmanagedType.LPWStr)] public string pwszReferenceTag;
+            [MarshalAs(UnmanagedType.LPWStr)] public string pwszFileName;
+            public Guid gSubjectType;
+            public int fdwMemberFlags;
+            public IntPtr pIndirectData;
+            public int dwCertVersion;
+            public int dwReserved;
+            public IntPtr hReserved;
+            public int sEncodedIndirectData_cbData;
+            public IntPtr sEncodedIndirectData_pbData;
+            public int sEncodedMemberInfo_cbData;
+            public IntPtr sEncodedMemberInfo_pbData;
+        }
+
+        /// <summary>CryptCATOpen's fdwOpenFlags: open an existing catalog.</summary>
+        public const int CRYPTCAT_OPEN_EXISTING = 0x00000004;
+
         /// <summary>PFN_CDF_PARSE_ERROR_CALLBACK: reports a line of a catalog definition file that failed to parse.</summary>
         [UnmanagedFunctionPointer(CallingConvention.Winapi, CharSet = CharSet.Unicode)]
         public delegate void PFN_CDF_PARSE_ERROR_CALLBACK(int dwErrorArea, int dwLocalError, [MarshalAs(UnmanagedType.LPWStr)] string pwszLine);
@@ -190,6 +212,49 @@ namespace PInvoke
         [DllImport("crypt32.dll", ExactSpelling = true, SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool CryptRegisterOIDInfo(in CRYPT_OID_INFO pInfo, int dwFlags);
+
+        /// <summary>Returns the catalog handle, or INVALID_HANDLE_VALUE.</summary>
+        [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true, CharSet = CharSet.Unicode)]
+        public static extern IntPtr CryptCATOpen(string pwszFileName, int fdwOpenFlags, IntPtr hProv, int dwPublicVersion, int dwEncodingType);
+
+        [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool CryptCATClose(IntPtr hCatalog);
+
+        /// <summary>Returns the CRYPTCATMEMBER* after pPrevMember (IntPtr.Zero: the first), or IntPtr.Zero at the end.</summary>
+        [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true)]
+        public static extern IntPtr CryptCATEnumerateMember(IntPtr hCatalog, IntPtr pPrevMember);
+
+        /// <summary>Returns the member's CRYPTCATATTRIBUTE* after pPrevAttr, or IntPtr.Zero at the end.</summary>
+        [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true)]
+        public static extern IntPtr CryptCATEnumerateAttr(IntPtr hCatalog, IntPtr pCatMember, IntPtr pPrevAttr);
+
+        /// <summary>Returns the catalog's own CRYPTCATATTRIBUTE* after pPrevAttr, or IntPtr.Zero at the end.</summary>
+        [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true)]
+        public static extern IntPtr CryptCATEnumerateCatAttr(IntPtr hCatalog, IntPtr pPrevAttr);
+
+        /// <summary>Opens a catalog definition file; returns a CRYPTCATCDF* or IntPtr.Zero.</summary>
+        [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true, CharSet = CharSet.Unicode)]
+        public static extern IntPtr CryptCATCDFOpen(string pwszFilePath, PFN_CDF_PARSE_ERROR_CALLBACK pfnParseError);
+
+        /// <summary>Hashes the member after pwszPrevCDFTag and returns its tag, or IntPtr.Zero after the last.</summary>
+        [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true)]
+        public static extern IntPtr CryptCATCDFEnumMembersByCDFTagEx(IntPtr pCDF, IntPtr pwszPrevCDFTag, PFN_CDF_PARSE_ERROR_CALLBACK pfnParseError,
+            out IntPtr ppMember, [MarshalAs(UnmanagedType.Bool)] bool fContinueOnError, IntPtr pvReserved);
+
+        /// <summary>Writes the catalog named by the definition file and frees pCDF.</summary>
+        [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool CryptCATCDFClose(IntPtr pCDF);
+
+        /// <summary>Returns the CRYPT_PROVIDER_DATA* of a WinVerifyTrust state handle.</summary>
+        [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true)]
+        public static extern IntPtr WTHelperProvDataFromStateData(IntPtr hStateData);
+
+        /// <summary>Returns a CRYPT_PROVIDER_SGNR* (a signer, or its counter signer), or IntPtr.Zero.</summary>
+        [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true)]
+        public static extern IntPtr WTHelperGetProvSignerFromChain(IntPtr pProvData, int idxSigner,
+            [MarshalAs(UnmanagedType.Bool)] bool fCounterSigner, int idxCounterSigner);
 
         /// <summary>CreateFileW. lpSecurityAttributes is a pointer (0 for none).</summary>
         [DllImport("kernel32.dll", EntryPoint = "CreateFileW", ExactSpelling = true, SetLastError = true, CharSet = CharSet.Unicode)]

@@ -11,6 +11,7 @@ namespace AlriRa.Live.Messenger
     {
         无 = 0,
         全体禁言 = 1,
+        Mute = 全体禁言,
         全体闭麦 = 2,
         全体关摄 = 4
     }

@@ -10,6 +10,7 @@ namespace AlriRa.Live.Messenger
         助教 = 258,
         旁听 = 259,
         学生 = 260,
+        Member = 学生,
         主持人 = 513,
         参与人 = 514
     }

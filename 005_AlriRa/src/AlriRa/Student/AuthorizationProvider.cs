@@ -5,6 +5,7 @@ using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using AlriRa.Net.Gateways;
+using DesktopUniversalCustomControl.CustomView.MsgDlg;
 using AlriRa.Student.Communal;
 using AlriRa.Student.Properties;
 using AlriRa.QCloud.TIM;

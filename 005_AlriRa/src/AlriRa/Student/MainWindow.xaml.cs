@@ -19,9 +19,7 @@ using AlriRa.Student.Views.LoginRegister;
 using AlriRa.Student.ViewModels.Messaging;
 using AlriRa.Student.ViewModels.PersonalCenter;
 using AlriRa.Windows;
-using Macroresolute.Windows;
-using Macroresolute.Windows.Controls;
-using Macroresolute.Windows.Documents;
+using AlriRa.Windows.Controls;
 using Newtonsoft.Json.Linq;
 
 namespace AlriRa.Student
@@ -214,7 +212,7 @@ namespace AlriRa.Student
             // needs.
             var result = await AlriRa.Net.Gateways.GatewayFactory
                 .GetAsync<object>(URLs.User.GetBaseInfo).ConfigureAwait(true);
-            if (result && result.Data is JObject remoteData)
+            if (result.IsSuccess && result.Data is JObject remoteData)
                 ShowLocalProtofile = remoteData.Value<string>("avatarUrl");
         }
         private void OnSelectedSidebarChanged(Sidebar? sidebar)
@@ -289,7 +287,7 @@ namespace AlriRa.Student
             SelectedSidebar = null;
             var result = await AlriRa.Net.Gateways.GatewayFactory
                 .GetAsync<object>(URLs.User.GetBaseInfo).ConfigureAwait(true);
-            if (result && result.Data is JObject remoteData)
+            if (result.IsSuccess && result.Data is JObject remoteData)
             {
                 var loginAvatarUrl = ShowLocalProtofile = remoteData.Value<string>("avatarUrl");
                 UserInfo.StudentAvatarUrl = loginAvatarUrl;

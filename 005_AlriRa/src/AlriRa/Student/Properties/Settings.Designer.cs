@@ -103,7 +103,7 @@ namespace AlriRa.Student.Properties {
 
         protected override void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) {
             if (e.PropertyName == "Token")
-                Net.Http.AuthorizationProvider.Invalidate(Token);
+                AuthorizationProvider.Invalidate(Token);
             base.OnPropertyChanged(sender, e);
         }
 

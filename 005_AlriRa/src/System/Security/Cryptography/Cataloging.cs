@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using FileInfo = System.IO.FileInfo;
 using System.Text;
 using System.Runtime.InteropServices;
 using CatalogVersion = System.Int32;

@@ -638,6 +638,26 @@ namespace AlriRa.Student.ViewModels.LoginRegister
         #region 登录方式命令
 
         /// <summary>
+        /// 初始化加载窗口
+        /// </summary>
+        private DelegateCommand<Window> _loadedWindowCommand;
+
+        public DelegateCommand<Window> LoadedWindowCommand
+        {
+            get => _loadedWindowCommand;
+            set
+            {
+                if (Equals(_loadedWindowCommand, value))
+                {
+                    return;
+                }
+
+                _loadedWindowCommand = value;
+                OnPropertyChanged(nameof(LoadedWindowCommand));
+            }
+        }
+
+        /// <summary>
         /// 登录
         /// </summary>
         private DelegateCommand _loginCommand;

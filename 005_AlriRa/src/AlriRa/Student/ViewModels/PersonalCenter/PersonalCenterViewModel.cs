@@ -1495,11 +1495,11 @@ namespace AlriRa.Student.ViewModels.PersonalCenter
             // The tick lambdas read the timerCode1 and timerCode2 fields when each tick fires, not
             // when the lambda is created. By then the fields hold the returned timers, so the
             // reference comparison in GetCodeTimeValue matches.
-            timerCode1 = TimeClockFunction.DispatcherTimeFunc(timerCode1, 1, (t) =>
+            timerCode1 = TimeClockFunction.DispatcherTimeFunc(timerCode1, 1, () =>
             {
                 GetCodeTimeValue(timerCode1);
             });
-            timerCode2 = TimeClockFunction.DispatcherTimeFunc(timerCode2, 1, (t) =>
+            timerCode2 = TimeClockFunction.DispatcherTimeFunc(timerCode2, 1, () =>
             {
                 GetCodeTimeValue(timerCode2);
             });
@@ -2122,7 +2122,7 @@ namespace AlriRa.Student.ViewModels.PersonalCenter
                         // the app comes back at the login screen.
                         Settings.Default.IsAutoLogin = false;
                         Settings.Default.Save(nameof(Settings.Default.IsAutoLogin));
-                        Communal.MessageDialog.Show("修改成功，需重新登录", default(MessageButtonCount));
+                        MessageDialog.Show("修改成功，需重新登录", default(MessageButtonCount));
                         ReLogin();
                     }
                     else
@@ -2162,7 +2162,7 @@ namespace AlriRa.Student.ViewModels.PersonalCenter
                         ShowNewPhoneNumber = NewPhoneNumber.Remove(3, 4).Insert(3, "****");
                         Settings.Default.IsAutoLogin = false;
                         Settings.Default.Save(nameof(Settings.Default.IsAutoLogin));
-                        Communal.MessageDialog.Show("修改成功，需重新登录", default(MessageButtonCount));
+                        MessageDialog.Show("修改成功，需重新登录", default(MessageButtonCount));
                         ReLogin();
                     }
                     else
