@@ -1662,7 +1662,7 @@ namespace AlriRa.Student.ViewModels.Lessoning
             }
             switch (message.Code)
             {
-                case OpCode.签到:
+                case OpCode.发起签到:
                     SigninWindow = new SigninWindow(GetNumber(message.Text))
                     {
                         DataContext = this,
