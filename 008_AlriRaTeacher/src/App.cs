@@ -58,6 +58,7 @@ namespace AlriRa.Teacher
             // module lookup.
             Directory.SetCurrentDirectory(baseDirectory);
 
+            AlriRa.Net.Gateways.GatewayFactory.Configure<AuthorizationProvider>();
             Gateway = new GatewayClient();
 
             // Send is the highest dispatcher priority, so work scheduled here runs before pending
@@ -81,7 +82,7 @@ namespace AlriRa.Teacher
 
             UpdateManager.Launch();
             CefSharpLoader.Initialize();
-            Properties.Settings.Default.Initialize();
+            Teacher.Properties.Settings.Default.Initialize();
 
             #region AppCenter
 

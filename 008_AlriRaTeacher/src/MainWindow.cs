@@ -23,7 +23,7 @@ using AlriRa.Teacher.ViewModels.PersonalCenter;
 using AlriRa.Teacher;
 using AlriRa.Teacher.Views.Preparing;
 using AlriRa.Windows;
-using Jalrelio.Windows.Controls;
+using AlriRa.Windows.Controls;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using static System.Environment;

@@ -165,7 +165,7 @@ namespace AlriRa.Teacher.Models.LoginRegister
         [JsonConstructor]
         public Stage([JsonProperty("children")] ReadOnlyCollection<Stage> children)
         {
-            Children = children ?? ReadOnlyCollection.Empty<Stage>();
+            Children = children ?? ReadOnlyCollection<Stage>.Empty;
         }
     }
 }

@@ -69,7 +69,7 @@ namespace AlriRa.Teacher.Models.Messages
         /// <summary>
         /// 用于标记消息消息类的索引
         /// </summary>
-        public QCloud.TIM.Messaging.Message MsgIndex
+        public AlriRa.QCloud.TIM.Messaging.Message MsgIndex
         {
             get => axq;
             set

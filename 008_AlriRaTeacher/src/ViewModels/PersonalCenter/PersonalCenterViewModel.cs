@@ -32,7 +32,7 @@ using Newtonsoft.Json.Linq;
 
 using Prism.Commands;
 
-using DesktopUniversalCustomControl;
+using DesktopUniversalCustomControl.CustomView.MsgDlg;
 
 namespace AlriRa.Teacher.ViewModels.PersonalCenter
 {
@@ -49,6 +49,7 @@ namespace AlriRa.Teacher.ViewModels.PersonalCenter
         private DelegateCommand<Popup> sureBaseCommand;
         private DelegateCommand<RichTextBox> introduceTeacherCommand;
         private DelegateCommand<Popup> closePopupCommand;
+        private DelegateCommand<Popup> openedPopupCommand;
         private DelegateCommand<RadioButton> selectedProtofileCommand;
         private DelegateCommand<ToggleButton> accountSafeCommand;
         private DelegateCommand<Popup> lastStepCommand;
@@ -174,6 +175,20 @@ namespace AlriRa.Teacher.ViewModels.PersonalCenter
                 }
                 closePopupCommand = value;
                 OnPropertyChanged(nameof(ClosePopupCommand));
+            }
+        }
+
+        public DelegateCommand<Popup> OpenedPopupCommand
+        {
+            get { return openedPopupCommand; }
+            set
+            {
+                if (Equals(OpenedPopupCommand, value))
+                {
+                    return;
+                }
+                openedPopupCommand = value;
+                OnPropertyChanged(nameof(OpenedPopupCommand));
             }
         }
 
@@ -1186,8 +1201,8 @@ namespace AlriRa.Teacher.ViewModels.PersonalCenter
             // The lambda reads the timerCode1 field when it ticks, after this assignment has
             // completed, so the reference comparison in GetCodeTimeValue matches the returned
             // timer.
-            timerCode1 = TimeClockFunction.DispatcherTimeFunc(timerCode1, 1, t => GetCodeTimeValue(timerCode1));
-            timerCode2 = TimeClockFunction.DispatcherTimeFunc(timerCode2, 1, t => GetCodeTimeValue(timerCode2));
+            timerCode1 = TimeClockFunction.DispatcherTimeFunc(timerCode1, 1, () => GetCodeTimeValue(timerCode1));
+            timerCode2 = TimeClockFunction.DispatcherTimeFunc(timerCode2, 1, () => GetCodeTimeValue(timerCode2));
         }
 
         /// <summary>

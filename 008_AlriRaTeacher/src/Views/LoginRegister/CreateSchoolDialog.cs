@@ -299,7 +299,7 @@ namespace AlriRa.Teacher.Views.LoginRegister
 
             try
             {
-                if (sessionCredential && sessionCredential.Data is SessionCredential value)
+                if (sessionCredential.IsSuccess && sessionCredential.Data is SessionCredential value)
                 {
                     var uploadTask = new UploadTask(value, this.LogoFile);
 

@@ -22,8 +22,8 @@ namespace AlriRa.Teacher.ViewModels.Preparing.Material
     {
         private static long uploadCollectionNotify;
         private static long downloadCollectionNotify;
-        private static readonly NotifyObservableCollection<UploadTask> uploadCollection;
-        private static readonly NotifyObservableCollection<DownloadTask> downloadCollection;
+        private static readonly ItemObservableCollection<UploadTask> uploadCollection;
+        private static readonly ItemObservableCollection<DownloadTask> downloadCollection;
         /// <summary>
         /// 获取待上传的任务列表。
         /// </summary>
@@ -105,7 +105,7 @@ namespace AlriRa.Teacher.ViewModels.Preparing.Material
 
         private static void UploadCollection_ItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(UploadTask.State) && sender is UploadTask target)
+            if (e.PropertyName == nameof(UploadTask.State) && e is ItemPropertyChangedEventArgs<UploadTask> { Item: UploadTask target })
             {
                 switch (target.State)
                 {
@@ -143,7 +143,7 @@ namespace AlriRa.Teacher.ViewModels.Preparing.Material
 
         private static void DownloadCollection_ItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(DownloadTask.State) && sender is DownloadTask target)
+            if (e.PropertyName == nameof(DownloadTask.State) && e is ItemPropertyChangedEventArgs<DownloadTask> { Item: DownloadTask target })
             {
                 switch (target.State)
                 {
@@ -291,7 +291,7 @@ namespace AlriRa.Teacher.ViewModels.Preparing.Material
                         Log<Logger.Default>.Warn($"将“{Path.GetFileName(state.fullName)}”文件上传至 COS 时发生错误：{result.GetResultInfo()}");
                     }
                 }
-                _ = Toast.Show($"文件“{Path.GetFileName(state.fullName)}”上传失败！", 2048);
+                Toast.Show($"文件“{Path.GetFileName(state.fullName)}”上传失败！", 2048);
             }
             catch (Exception e)
             {
@@ -321,7 +321,7 @@ namespace AlriRa.Teacher.ViewModels.Preparing.Material
                 }
                 else
                 {
-                    _ = Toast.Show($"文件“{Path.GetFileName(state.fullName)}”下载失败！", 2048);
+                    Toast.Show($"文件“{Path.GetFileName(state.fullName)}”下载失败！", 2048);
                 }
             }
             catch (Exception e)

@@ -1,0 +1,15 @@
+// Namespaces that files import while nothing of theirs is used (or what they held is now linked
+// from the Student under its own namespace); the declarations keep the usings valid.
+namespace AlriRa.Extensions { }
+namespace AlriRa.Teacher.Communal { }
+namespace AlriRa.Teacher.Models.QCloud.COS { }
+// Imported by the files linked from the Student.
+namespace AlriRa.Student.Net.Http { }
+namespace AlriRa.Student.ViewModels.LoginRegister { }
+namespace AlriRa.Student.ViewModels.PersonalCenter { }
+namespace PropertyChanged { }
+// Imported by Views/Teaching/TeachingWindow.xaml.cs.
+namespace AlriRa.Teacher.Models.Upload { }
+namespace AlriRa.Teacher.Services.Upload { }
+namespace AlriRa.Teacher.Windows.Messages { }
+namespace AlriRa.Teacher.Models.Messages { } // until the messages module is built (issue 9)
