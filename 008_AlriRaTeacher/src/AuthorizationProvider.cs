@@ -2,6 +2,7 @@ using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using AlriRa.Net.Gateways;
+using AlriRa.QCloud.TIM;
 using AlriRa.Teacher.Properties;
 
 namespace AlriRa.Teacher
@@ -11,6 +12,13 @@ namespace AlriRa.Teacher
     /// </summary>
     internal sealed class AuthorizationProvider : IAuthorizationProvider
     {
+        public AuthorizationProvider()
+        {
+            // Signed in elsewhere: the IM service (the messages module signs in to it) kicks this
+            // client off, which ends the login like a refused token.
+            TIManager.Kicked += (_, _) => Unauthorized(null);
+        }
+
         /// <summary>
         /// 授权头（未登录时为 null）
         /// </summary>

@@ -12,4 +12,3 @@ namespace PropertyChanged { }
 namespace AlriRa.Teacher.Models.Upload { }
 namespace AlriRa.Teacher.Services.Upload { }
 namespace AlriRa.Teacher.Windows.Messages { }
-namespace AlriRa.Teacher.Models.Messages { } // until the messages module is built (issue 9)

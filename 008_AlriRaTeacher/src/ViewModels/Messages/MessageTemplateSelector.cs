@@ -28,10 +28,10 @@ namespace AlriRa.Teacher.ViewModels.Messages
             if (container is ContentPresenter presenter && presenter.ContentTemplate != null)
             {
                 //相等说明不用运行后续逻辑
-                if (presenter.ContentTemplate.Equals(DefaultTemplate) || presenter.Equals(NullTemplate))
+                if (presenter.ContentTemplate.Equals(DefaultTemplate) || presenter.ContentTemplate.Equals(NullTemplate))
                 {
-                    // A slot already showing the default template keeps it, so the template is not
-                    // swapped when the same slot is reused for another item.
+                    // A slot already showing one of the two templates keeps it, so the template is
+                    // not swapped when the same slot is reused for another item.
                     return presenter.ContentTemplate;
                 }
             }

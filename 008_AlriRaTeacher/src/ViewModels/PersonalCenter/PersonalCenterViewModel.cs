@@ -1972,8 +1972,22 @@ namespace AlriRa.Teacher.ViewModels.PersonalCenter
 
         #region 更新教师信息
 
-        private void IntroduceTeacher(RichTextBox richTextBox)
+        private async void IntroduceTeacher(RichTextBox richTextBox)
         {
+            // The brief is the box's whole text, without the closing paragraph break.
+            var brief = new System.Windows.Documents.TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd).Text.Trim();
+            IsBreifBtnEnabled = false;
+            var requestResult = await App.Gateway.PostAsync<object>(URLs.User.SetTeacherInfo, new { brief }).ConfigureAwait(true);
+            if (requestResult.IsSuccess)
+            {
+                UserInfo.TeacherIntroduce = TeacherInformation = ShowTeacherInformation = brief;
+            }
+            else
+            {
+                ShowSnackBarMessage(requestResult.Message);
+            }
+
+            IsBreifBtnEnabled = true;
         }
         #endregion
 
