@@ -12,3 +12,9 @@ namespace PropertyChanged { }
 namespace AlriRa.Teacher.Models.Upload { }
 namespace AlriRa.Teacher.Services.Upload { }
 namespace AlriRa.Teacher.Windows.Messages { }
+// Imported by the teaching windows' files.
+namespace AlriRa.Communal.Models.Messages { }
+namespace AlriRa.Services { }
+namespace AlriRa.Teacher.Windows.Sketchpad { }
+namespace AlriRa.Net.Http.ContentHandler { }
+namespace AlriRa.Net.Http.Exceptions { }

@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Xaml.Behaviors: triggers and actions, attached through Interaction.Triggers. EventTrigger subscribes to the named event of its object and runs its actions; InvokeCommandAction executes its command. Both work for real.
+// Stand-in for Microsoft.Xaml.Behaviors: triggers and actions, attached through Interaction.Triggers. EventTrigger subscribes to the named event of its object and runs its actions; InvokeCommandAction executes its command; CallMethodAction calls a parameterless method. All work for real.
 using System.Linq;
 using Expression = System.Linq.Expressions.Expression;
 using ParameterExpression = System.Linq.Expressions.ParameterExpression;
@@ -204,6 +204,44 @@ namespace Microsoft.Xaml.Behaviors
             {
                 command.Execute(argument);
             }
+        }
+    }
+
+    /// <summary>
+    /// Calls the public parameterless instance method named <see cref="MethodName"/> of
+    /// <see cref="TargetObject"/> when invoked (of the associated element's DataContext when no
+    /// target is set); for a delegate target, "Invoke" calls the delegate.
+    /// </summary>
+    public sealed class CallMethodAction : TriggerAction
+    {
+        public static readonly DependencyProperty TargetObjectProperty =
+            DependencyProperty.Register(nameof(TargetObject), typeof(object), typeof(CallMethodAction), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty MethodNameProperty =
+            DependencyProperty.Register(nameof(MethodName), typeof(string), typeof(CallMethodAction), new PropertyMetadata(null));
+
+        public object TargetObject
+        {
+            get => GetValue(TargetObjectProperty);
+            set => SetValue(TargetObjectProperty, value);
+        }
+
+        public string MethodName
+        {
+            get => (string)GetValue(MethodNameProperty);
+            set => SetValue(MethodNameProperty, value);
+        }
+
+        protected override void Invoke(object parameter)
+        {
+            object target = TargetObject ?? (AssociatedObject as FrameworkElement)?.DataContext;
+            if (target is null || string.IsNullOrEmpty(MethodName))
+            {
+                return;
+            }
+            MethodInfo method = target.GetType().GetMethod(MethodName, BindingFlags.Instance | BindingFlags.Public, Type.EmptyTypes)
+                ?? throw new ArgumentException($"{target.GetType().Name} has no public parameterless method named \"{MethodName}\".", nameof(MethodName));
+            method.Invoke(target, null);
         }
     }
 }

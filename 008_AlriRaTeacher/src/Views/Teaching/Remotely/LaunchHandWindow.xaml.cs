@@ -78,7 +78,8 @@ namespace AlriRa.Teacher.Views.Teaching.Remotely
         }
 
         /// <summary>
-        /// Shrinks the window to 0.01 scale over 1 s, then hides it. RenderTransform must be a
+        /// Moves the window by TargetLocation minus OriLocation while shrinking it to 0.01 scale over
+        /// 1 s, then hides it. RenderTransform must be a
         /// TransformGroup with a ScaleTransform at index 1 and a TranslateTransform at index 3.
         /// Otherwise the property paths fail when the storyboard begins.
         /// </summary>
@@ -142,6 +143,8 @@ namespace AlriRa.Teacher.Views.Teaching.Remotely
             };
             Storyboard.SetTargetProperty(dtY, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[1].(ScaleTransform.ScaleY)"));
             Storyboard.SetTarget(dtY, this);
+            storyboard.Children.Add(DoubleLeftX);
+            storyboard.Children.Add(DoubleTopY);
             storyboard.Children.Add(dt);
             storyboard.Children.Add(dtY);
             // The flags are set only after the window is hidden, so the view model's hand/student

@@ -66,8 +66,8 @@ namespace AlriRa.Teacher.Views.Teaching.Remotely
         }
 
         /// <summary>
-        /// Only Camera hides Host. Both screen types show it. Any other value leaves its visibility
-        /// unchanged.
+        /// Only Camera hides Host. The screen types (whiteboard and shared desktop) show it. Any other
+        /// value leaves its visibility unchanged.
         /// </summary>
         public void SetContentVis(LiveType type)
         {
@@ -76,8 +76,8 @@ namespace AlriRa.Teacher.Views.Teaching.Remotely
                 case LiveType.Camera:
                     this.Host.Visibility = Visibility.Hidden;
                     break;
-                case LiveType.CameraScreen:
-                case LiveType.Screen:
+                case LiveType.Blank:
+                case LiveType.ShareDesktop:
                     this.Host.Visibility = Visibility.Visible;
                     break;
                 default:
