@@ -7,7 +7,6 @@ namespace AlriRa.Teacher.Models.QCloud.COS { }
 namespace AlriRa.Student.Net.Http { }
 namespace AlriRa.Student.ViewModels.LoginRegister { }
 namespace AlriRa.Student.ViewModels.PersonalCenter { }
-namespace PropertyChanged { }
 // Imported by Views/Teaching/TeachingWindow.xaml.cs.
 namespace AlriRa.Teacher.Models.Upload { }
 namespace AlriRa.Teacher.Services.Upload { }

@@ -1,3 +1,4 @@
+using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using AlriRa.Net.Gateways;
@@ -17,5 +18,11 @@ namespace AlriRa.Net.Http
         public Task<RequestResult<T>> PostAsync<T>(string requestUri, object obj) => GatewayFactory.PostAsync<T>(requestUri, obj);
 
         public Task<RequestResult<T>> PostAsync<T>(string requestUri, HttpContent content) => GatewayFactory.PostAsync<T>(requestUri, content);
+
+        /// <summary>
+        /// Hands the answer text to the callback; unlike the forms above it throws on failure.
+        /// </summary>
+        public Task<T> PostAsync<T>(string requestUri, HttpContent content, Func<string, T> deserializeCallback)
+            => GatewayFactory.SendAsync(new ContentedHttpRequestMessage(HttpMethod.Post, requestUri, content), deserializeCallback);
     }
 }
