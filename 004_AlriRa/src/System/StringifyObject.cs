@@ -8,7 +8,7 @@ namespace System
     /// </summary>
     public abstract class StringifyObject
     {
-        public override string ToString() => JsonConvert.SerializeObject(this);
+        public override string ToString() => this.Stringify();
 
         public static implicit operator string(StringifyObject obj) => obj?.ToString();
     }

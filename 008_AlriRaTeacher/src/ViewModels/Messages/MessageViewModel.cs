@@ -9,6 +9,7 @@ using AlriRa.Logger;
 using AlriRa.QCloud.TIM;
 using AlriRa.QCloud.TIM.Conversation;
 using AlriRa.QCloud.TIM.Messaging;
+using AlriRa.Student.Models.Lessoning;
 using AlriRa.Teacher.Models.Messages;
 using AlriRa.Teacher.Net.Http;
 using Prism.Commands;
@@ -77,7 +78,7 @@ namespace AlriRa.Teacher.ViewModels.Messages
         public MessageViewModel()
         {
             Tabs = new ReadOnlyCollection<MessageInfoModel>(new[] { MessageType.StudentStatus, MessageType.SchoolDynamic, MessageType.SystemMsg }
-                .Select(type => new MessageInfoModel { Title = GetDescription(type) })
+                .Select(type => new MessageInfoModel { Title = type.ToDescription() ?? type.ToString() })
                 .ToArray());
             SelectedCommand = new DelegateCommand<int>(OnSelected);
             ShowCommand = new DelegateCommand<MessageDataModel>(message =>
@@ -89,9 +90,14 @@ namespace AlriRa.Teacher.ViewModels.Messages
             TIManager.ConversationChanged += (_, e) => AddConversations(e.Where(conv => conv.Type == ConvType.C2C).Select(conv => conv.ID));
             TIManager.MessageReceived += (_, e) =>
             {
-                // A new notice reloads the page being shown.
-                AddConversations(e.Where(message => message.ConvType == ConvType.C2C).Select(message => message.ConvID));
-                Dispatcher.BeginInvoke(new Action(() => OnSelected(selectedIndex)));
+                // A new notice (a C2C message) reloads the page being shown; group traffic, such as
+                // a class's chat, does not.
+                var notices = e.Where(message => message.ConvType == ConvType.C2C).Select(message => message.ConvID).ToList();
+                if (notices.Count > 0)
+                {
+                    AddConversations(notices);
+                    Dispatcher.BeginInvoke(new Action(() => OnSelected(selectedIndex)));
+                }
             };
 
             LoginAsync();
@@ -208,9 +214,6 @@ namespace AlriRa.Teacher.ViewModels.Messages
             }
         }
 
-        private static string GetDescription(MessageType type) =>
-            typeof(MessageType).GetField(type.ToString())?.GetCustomAttributes(typeof(DescriptionAttribute), false).OfType<DescriptionAttribute>().FirstOrDefault()?.Description ?? type.ToString();
-
         /// <summary>
         /// 以后台签发的凭证登录即时通信（通知经由即时通信送达）。
         /// </summary>
@@ -218,8 +221,8 @@ namespace AlriRa.Teacher.ViewModels.Messages
         {
             try
             {
-                var result = await App.Gateway.GetAsync<Credential>(URLs.Live.GetUserSig).ConfigureAwait(false);
-                if (!result.IsSuccess || result.Data is not Credential credential)
+                var result = await App.Gateway.GetAsync<TRTCInfo>(URLs.Live.GetUserSig).ConfigureAwait(false);
+                if (!result.IsSuccess || result.Data is not TRTCInfo credential)
                 {
                     Log.Warn($"获取即时通信凭证时发生错误：{result}");
                     return;
@@ -233,18 +236,6 @@ namespace AlriRa.Teacher.ViewModels.Messages
             {
                 Log.Warn("登录即时通信时产生异常：", ex);
             }
-        }
-
-        /// <summary>
-        /// 即时通信的登录凭证（Live.GetUserSig）
-        /// </summary>
-        private sealed class Credential
-        {
-            public ulong SDKAppId { get; set; }
-
-            public string UserId { get; set; }
-
-            public string UserSign { get; set; }
         }
     }
 }
