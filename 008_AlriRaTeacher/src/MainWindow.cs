@@ -304,9 +304,9 @@ namespace AlriRa.Teacher
         {
             try
             {
-                // This puts an empty file-drop list on the clipboard. Passing true keeps the data
-                // on the clipboard after the process exits.
-                Clipboard.SetDataObject(new DataObject(DataFormats.FileDrop, Array.Empty<string>()), true);
+                // This puts the log file on the clipboard as a file-drop list. Passing true keeps
+                // the data on the clipboard after the process exits.
+                Clipboard.SetDataObject(new DataObject(DataFormats.FileDrop, new[] { AlriRa.Logger.Log<AlriRa.Logger.Default>.FileName }), true);
                 if (window.FindChild<AdornerDecorator>() is AdornerDecorator decorator)
                 {
                     if (decorator.AdornerLayer is AdornerLayer layer)

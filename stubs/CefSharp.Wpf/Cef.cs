@@ -1,4 +1,4 @@
-// Stand-in for CefSharp's process-wide Cef entry points: only what a loader needs to start, query and stop it; no browser engine, no cache is written.
+// Stand-in for CefSharp's process-wide Cef entry points: only what a loader needs to start and query it; no browser engine, no cache is written.
 namespace CefSharp
 {
     /// <summary>Settings handed to <see cref="Cef.Initialize(CefSettings)"/>.</summary>
@@ -13,7 +13,7 @@ namespace CefSharp
     {
         private static readonly object gate = new();
 
-        /// <summary>True between a successful <see cref="Initialize(CefSettings)"/> and <see cref="Shutdown"/>.</summary>
+        /// <summary>True after a successful <see cref="Initialize(CefSettings)"/>.</summary>
         public static bool IsInitialized { get; private set; }
 
         /// <summary>Marks the process as initialised. Returns false if it already was, true otherwise.</summary>
@@ -28,15 +28,6 @@ namespace CefSharp
                 }
                 IsInitialized = true;
                 return true;
-            }
-        }
-
-        /// <summary>Marks the process as no longer initialised; harmless when it was not.</summary>
-        public static void Shutdown()
-        {
-            lock (gate)
-            {
-                IsInitialized = false;
             }
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for ManageLiteAV (Tencent TRTC / LiteAV .NET wrapper): ITRTCCloud, a device-less engine. enterRoom answers onEnterRoom with the elapsed milliseconds, exitRoom answers onExitRoom(0), a speed test reports one result; every other call only returns. Callbacks arrive in call order on a background thread.
+// Stand-in for ManageLiteAV (Tencent TRTC / LiteAV .NET wrapper): ITRTCCloud, a device-less engine. enterRoom answers onEnterRoom with the elapsed milliseconds, exitRoom answers onExitRoom(0); every other call only returns (a speed test reports no result). Callbacks arrive in call order on a background thread.
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading.Tasks;
@@ -176,11 +176,9 @@ namespace ManageLiteAV
         {
         }
 
-        /// <summary>Reports one result: no loss on a link that never leaves the machine.</summary>
+        /// <summary>Measures nothing, so reports no result.</summary>
         public void startSpeedTest(uint sdkAppId, string userId, string userSig)
         {
-            var result = new TRTCSpeedTestResult { quality = TRTCQuality.TRTCQuality_Excellent, downLostRate = 0f };
-            Post(callback => callback.onSpeedTest(result, 1, 1));
         }
 
         public void Dispose()

@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Xaml.Behaviors: Behavior and Behavior<T>, attached through Interaction.Behaviors; OnAttached and OnDetaching run for real.
+// Stand-in for Microsoft.Xaml.Behaviors: Behavior and Behavior<T>, the base of the code's own behaviours; OnAttached and OnDetaching run for real when one is attached.
 using System.Windows;
 
 namespace Microsoft.Xaml.Behaviors
@@ -22,15 +22,5 @@ namespace Microsoft.Xaml.Behaviors
         protected new T AssociatedObject => (T)base.AssociatedObject;
 
         internal override Type AssociatedType => typeof(T);
-    }
-
-    /// <summary>The behaviours of one object.</summary>
-    public sealed class BehaviorCollection : AttachableCollection<Behavior>
-    {
-        internal BehaviorCollection()
-        {
-        }
-
-        protected override Freezable CreateInstanceCore() => new BehaviorCollection();
     }
 }

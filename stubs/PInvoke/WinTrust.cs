@@ -1,4 +1,4 @@
-// Stand-in for the PInvoke Win32 wrapper packages: the WinTrust, catalog (mscat), crypt32 and
+// Stand-in for the PInvoke Win32 wrapper packages: the WinTrust, catalog (mscat) and
 // kernel32 calls that the code reaches through `using static PInvoke.WinTrust`. Layouts and
 // values follow the Win32 headers wintrust.h, mscat.h, wincrypt.h and fileapi.h.
 using System.Runtime.InteropServices;
@@ -129,24 +129,6 @@ namespace PInvoke
             public int dwReserved;
         }
 
-        /// <summary>
-        /// CRYPT_OID_INFO, with the CNG fields that Windows always fills. dwAlgId is the union
-        /// (dwValue / Algid / dwLength); ExtraInfo is a CRYPT_DATA_BLOB laid out inline.
-        /// </summary>
-        [StructLayout(LayoutKind.Sequential)]
-        public struct CRYPT_OID_INFO
-        {
-            public int cbSize;
-            [MarshalAs(UnmanagedType.LPStr)] public string pszOID;
-            [MarshalAs(UnmanagedType.LPWStr)] public string pwszName;
-            public int dwGroupId;
-            public int dwAlgId;
-            public int ExtraInfo_cbData;
-            public IntPtr ExtraInfo_pbData;
-            [MarshalAs(UnmanagedType.LPWStr)] public string pwszCNGAlgid;
-            [MarshalAs(UnmanagedType.LPWStr)] public string pwszCNGExtraAlgid;
-        }
-
         /// <summary>CRYPTCATMEMBER. With &lt;HASH&gt; entries in the definition file, pwszReferenceTag is the member's hash.</summary>
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         public struct CRYPTCATMEMBER
@@ -204,14 +186,6 @@ namespace PInvoke
         [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool CryptCATAdminCalcHashFromFileHandle2(IntPtr hCatAdmin, IntPtr hFile, out int pcbHash, IntPtr pbHash, int dwFlags);
-
-        /// <summary>Returns a CRYPT_OID_INFO* or IntPtr.Zero. pvKey's type depends on dwKeyType.</summary>
-        [DllImport("crypt32.dll", ExactSpelling = true, SetLastError = true)]
-        public static extern IntPtr CryptFindOIDInfo(int dwKeyType, IntPtr pvKey, int dwGroupId);
-
-        [DllImport("crypt32.dll", ExactSpelling = true, SetLastError = true)]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        public static extern bool CryptRegisterOIDInfo(in CRYPT_OID_INFO pInfo, int dwFlags);
 
         /// <summary>Returns the catalog handle, or INVALID_HANDLE_VALUE.</summary>
         [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true, CharSet = CharSet.Unicode)]

@@ -21,7 +21,7 @@ namespace AlriRa.Tests.Updater
             {
                 Directory.CreateDirectory(Path.Combine(root, "old", "sub"));
                 File.WriteAllText(Path.Combine(root, "old", "sub", "x.txt"), "x");
-                File.WriteAllText(Path.Combine(root, "old.dll"), "o");
+                File.WriteAllText(Path.Combine(root, "old file.dll"), "o");
                 File.WriteAllText(Path.Combine(root, "a.txt"), "a");
                 Directory.CreateDirectory(Path.GetDirectoryName(list)!);
                 File.WriteAllText(list, $$"""
@@ -29,7 +29,7 @@ namespace AlriRa.Tests.Updater
                       "AddDirectories": ["{{name}}/b"],
                       "AddFiles": ["{{name}}/f.txt"],
                       "DeleteDirectories": ["{{name}}/old"],
-                      "DeleteFiles": ["{{name}}/old.dll", "{{name}}/missing.dll"],
+                      "DeleteFiles": ["{{name}}/old file.dll", "{{name}}/missing.dll"],
                       "MoveFiles": [{ "File": "{{name}}/a.txt", "MoveTo": "{{name}}/b/x.txt" }],
                       "ExecuteFiles": ["{{name}}/missing.exe"]
                     }
@@ -40,7 +40,7 @@ namespace AlriRa.Tests.Updater
                 Assert.True(Directory.Exists(Path.Combine(root, "b")));
                 Assert.Equal(0, new FileInfo(Path.Combine(root, "f.txt")).Length);
                 Assert.False(Directory.Exists(Path.Combine(root, "old")));
-                Assert.False(File.Exists(Path.Combine(root, "old.dll")));
+                Assert.False(File.Exists(Path.Combine(root, "old file.dll")));
                 Assert.False(File.Exists(Path.Combine(root, "a.txt")));
                 Assert.Equal("a", File.ReadAllText(Path.Combine(root, "b", "x.txt")));
                 Assert.False(File.Exists(list));

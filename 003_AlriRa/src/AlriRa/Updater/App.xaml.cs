@@ -327,10 +327,10 @@ namespace AlriRa.Updater
                         await Task.Delay(256).ConfigureAwait(false);
                     }
 
+                    replacedMap.Add(localFile, oldFile);
+
                     File.Move(remoteFile, localFile, overwrite: true);
                     await Task.Delay(256).ConfigureAwait(false);
-
-                    replacedMap.Add(localFile, oldFile);
 
                     Updater.MainWindow.SetProgress(basic + (++i) / total * ratio);
                 }

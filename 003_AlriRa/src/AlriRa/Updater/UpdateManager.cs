@@ -271,11 +271,11 @@ namespace AlriRa.Updater
                         await Task.Delay(256).ConfigureAwait(false);
                     }
 
+                    replacedMap.Add(localFile, oldFile);
                     File.Move(remoteFile, localFile, true);
 
                     await Task.Delay(256).ConfigureAwait(false);
 
-                    replacedMap.Add(localFile, oldFile);
                     MainWindow.SetProgress(basic + (++i) / total * ratio);
                 }
                 catch (Exception ex)

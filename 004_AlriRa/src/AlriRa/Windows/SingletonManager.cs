@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows;
@@ -8,8 +9,8 @@ namespace AlriRa.Windows
 {
     /// <summary>
     /// One running instance per program. The first instance owns a named mutex and waits on a
-    /// named event; a later instance sets that event, so the first brings its main window back,
-    /// and exits.
+    /// named event; a later instance sets that event, so the first brings its oldest open window
+    /// back (Application.MainWindow is cleared when a login window closes), and exits.
     /// </summary>
     public sealed class SingletonManager : IDisposable
     {
@@ -108,7 +109,7 @@ namespace AlriRa.Windows
             var application = Application.Current;
             application?.Dispatcher.BeginInvoke(new Action(() =>
             {
-                var window = application.MainWindow;
+                var window = application.Windows.OfType<Window>().FirstOrDefault();
                 if (window != null)
                 {
                     if (window.WindowState == WindowState.Minimized)

@@ -225,11 +225,11 @@ namespace AlriRa.Student
         {
             try
             {
-                // Puts an empty file-drop list on the clipboard and keeps it there after the
-                // process exits.
+                // Puts the log file on the clipboard as a file-drop list and keeps it there after
+                // the process exits.
                 Clipboard.SetDataObject
                 (
-                    new DataObject(DataFormats.FileDrop, new string[] { }), true
+                    new DataObject(DataFormats.FileDrop, new string[] { Logger.Log<Logger.Default>.FileName }), true
                 );
                 // Shows the DevTools template as an overlay on the root content, but only if both
                 // the adorner layer and the resource exist.

@@ -32,7 +32,7 @@ namespace AlriRa.Updater.Models
 
             using var sr = fileInfo.OpenText();
             var info = sr.ReadToEnd();
-            using var ms = new MemoryStream(Encoding.UTF8.GetBytes(info.Replace(" ", "")));
+            using var ms = new MemoryStream(Encoding.UTF8.GetBytes(info));
 
             var obj = new DataContractJsonSerializer(typeof(ChangeFiles)).ReadObject(ms);
             return (ChangeFiles?)obj;
