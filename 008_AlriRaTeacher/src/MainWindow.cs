@@ -16,6 +16,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using AlriRa.Net;
+using AlriRa.QCloud.TIM;
 using AlriRa.Teacher.Models;
 using AlriRa.Teacher.Net;
 using AlriRa.Teacher.Net.Http;
@@ -217,6 +218,12 @@ namespace AlriRa.Teacher
             // The default section is index 2, "学堂". Setting it here also collapses the personal
             // centre through the change callback.
             SelectedSidebar = Sidebars[2];
+            // A notice (a C2C message; group messages are a class's chat) marks 消息 unless it is shown.
+            TIManager.MessageReceived += (_, e) =>
+            {
+                if (e.Any(message => message.ConvType == ConvType.C2C))
+                    Dispatcher.BeginInvoke(new Action(() => Sidebars[1].HasNewMsg = SelectedSidebar != Sidebars[1]));
+            };
         }
 
         #endregion
@@ -277,6 +284,8 @@ namespace AlriRa.Teacher
         private void OnSelectedSidebarChanged(Sidebar sidebar)
         {
             Personal.Visibility = sidebar == null ? Visibility.Visible : Visibility.Collapsed;
+            if (sidebar != null)
+                sidebar.HasNewMsg = false;
         }
 
         /// <summary>

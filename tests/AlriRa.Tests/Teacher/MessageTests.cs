@@ -1,4 +1,5 @@
 using AlriRa.QCloud.TIM.Messaging;
+using AlriRa.Teacher.Models;
 using AlriRa.Teacher.Models.Messages;
 using AlriRa.Teacher.ViewModels.Messages;
 using Newtonsoft.Json;
@@ -47,5 +48,30 @@ public class MessageTests
         Assert.Empty(system.MsgList);
         Assert.True(system.IsNullMessage);
         Assert.False(system.HasUnreadMsg);
+    }
+
+    [Fact]
+    public void A_system_notice_keeps_its_school()
+    {
+        var notice = Received(5, 1_700_000_000, false, """{"msgType":4,"content":"学堂审核未通过","data":{"type":"1","schoolId":"sch1","schoolName":"阳光学堂","reason":"资料不全"}}""");
+
+        MessageDataModel model = MessageViewModel.Read(notice, MessageType.SystemMsg);
+
+        Assert.Equal(("sch1", "阳光学堂"), (model.SchoolId, model.KeyText));
+    }
+
+    [Fact]
+    public void The_enter_school_and_view_sign_ups_notices_name_the_page_they_jump_to()
+    {
+        MessageDataModel Read(int msgType, string type) =>
+            MessageViewModel.Read(Received(6, 1_700_000_000, false, $$$"""{"msgType":{{{msgType}}},"content":"c","data":{"type":"{{{type}}}","schoolId":"x","courseId":"c1"}}"""), (MessageType)msgType);
+
+        MessageDataModel school = Read(3, "0"), signUps = Read(1, "1");
+
+        Assert.Equal(("进入学堂 >>", true, Features.School), (school.BtnText, school.NeedJump, school.JumpTo));
+        Assert.Equal(("查看报名 >>", true, Features.Curriculum), (signUps.BtnText, signUps.NeedJump, signUps.JumpTo));
+        // "报名验证 >>" and "立即查看 >>" open the popup.
+        Assert.False(Read(1, "5").NeedJump);
+        Assert.False(Read(3, "2").NeedJump);
     }
 }

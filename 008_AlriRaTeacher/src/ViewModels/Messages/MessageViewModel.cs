@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows;
 using AlriRa.ComponentModel;
 using AlriRa.Logger;
 using AlriRa.QCloud.TIM;
@@ -11,6 +12,7 @@ using AlriRa.QCloud.TIM.Conversation;
 using AlriRa.QCloud.TIM.Messaging;
 using AlriRa.Student.Models.Lessoning;
 using AlriRa.Teacher.Models.Messages;
+using AlriRa.Teacher.Models;
 using AlriRa.Teacher.Net.Http;
 using Prism.Commands;
 
@@ -36,7 +38,7 @@ namespace AlriRa.Teacher.ViewModels.Messages
         /// <summary>
         /// 载入指定页签（索引）的通知
         /// </summary>
-        public DelegateCommand<int> SelectedCommand { get; }
+        public DelegateCommand<int?> SelectedCommand { get; }
 
         /// <summary>
         /// 在弹出框中查看一条通知
@@ -80,9 +82,17 @@ namespace AlriRa.Teacher.ViewModels.Messages
             Tabs = new ReadOnlyCollection<MessageInfoModel>(new[] { MessageType.StudentStatus, MessageType.SchoolDynamic, MessageType.SystemMsg }
                 .Select(type => new MessageInfoModel { Title = type.ToDescription() ?? type.ToString() })
                 .ToArray());
-            SelectedCommand = new DelegateCommand<int>(OnSelected);
+            SelectedCommand = new DelegateCommand<int?>(index => OnSelected(index ?? -1));
             ShowCommand = new DelegateCommand<MessageDataModel>(message =>
             {
+                if (message is { NeedJump: true })
+                {
+                    // The page is in the browser module, which 学堂 shows.
+                    if (Application.Current.Windows.OfType<MainWindow>().FirstOrDefault() is MainWindow main)
+                        main.SelectedSidebar = main.Sidebars.First(sidebar => sidebar.Feature == Features.School);
+                    _ = Views.Preparing.ChromiumView.GoToAsync(message.JumpTo, message.JumpTo == Features.School ? message.SchoolId : message.CourseId);
+                    return;
+                }
                 SelectedMessage = message;
                 IsPopOpen = message is not null;
             });
@@ -195,11 +205,15 @@ namespace AlriRa.Teacher.ViewModels.Messages
             {
                 MsgType = notice.MsgType,
                 Type = notice.Data?.Type,
-                KeyText = notice.Data?.CourseName ?? notice.Data?.SchoolName,
+                // A system notice's school is in its own SchoolName/SchoolId, which hide the base ones.
+                KeyText = notice.Data?.CourseName ?? (notice.Data as SystemMessageInfo)?.SchoolName ?? notice.Data?.SchoolName,
                 CourseId = notice.Data?.CourseID,
-                SchoolId = notice.Data?.SchoolId,
+                SchoolId = (notice.Data as SystemMessageInfo)?.SchoolId ?? notice.Data?.SchoolId,
                 StudentId = (notice.Data as StudentStatusMessageInfo)?.StudentID,
                 IsReaded = message.IsRead || message.IsFromSelf,
+                // "进入学堂 >>" opens the school page, "查看报名 >>" the course's page.
+                NeedJump = (notice.MsgType, notice.Data?.Type) is (MessageType.SchoolDynamic, "0") or (MessageType.StudentStatus, not "5"),
+                JumpTo = notice.MsgType == MessageType.SchoolDynamic ? Features.School : Features.Curriculum,
             };
             model.Ids.Add(message.ID);
             return model;
