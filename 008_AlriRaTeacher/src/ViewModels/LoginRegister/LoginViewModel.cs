@@ -255,12 +255,12 @@ namespace AlriRa.Teacher.ViewModels.LoginRegister
         /// <summary>
         /// 用户协议地址
         /// </summary>
-        public string UserProtocol => URLs.User.GetUserProtocol;
+        public string UserProtocol => "https://www.vendor.example/userAgreement.html";
 
         /// <summary>
         /// 教师协议地址
         /// </summary>
-        public string TeacherProtocol => URLs.User.GetTeacherProtocol;
+        public string TeacherProtocol => "https://www.vendor.example/lecturerAgreement.html";
 
         private bool isScanLogin;
         /// <summary>
@@ -366,7 +366,6 @@ namespace AlriRa.Teacher.ViewModels.LoginRegister
         public DelegateCommand RefreshQrCodeCommand { get; }
         public DelegateCommand ReturnQrCodeCommand { get; }
         public DelegateCommand<SchoolInfo> ChooseSchoolCommand { get; }
-        public DelegateCommand CreateSchoolCommand { get; }
 
         #endregion
 
@@ -393,7 +392,6 @@ namespace AlriRa.Teacher.ViewModels.LoginRegister
             RefreshQrCodeCommand = new DelegateCommand(RefreshQrCode);
             ReturnQrCodeCommand = new DelegateCommand(() => IsScaned = false);
             ChooseSchoolCommand = new DelegateCommand<SchoolInfo>(ChooseSchool);
-            CreateSchoolCommand = new DelegateCommand(CreateSchool);
         }
 
         #endregion
