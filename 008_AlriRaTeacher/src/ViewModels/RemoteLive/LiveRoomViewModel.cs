@@ -14,6 +14,7 @@ using AlriRa.Teacher.Net.Http;
 using AlriRa.Teacher.Views.Teaching.Remotely;
 using AlriRa.Windows.Controls;
 using AlriRa.Windows.Input;
+using Newtonsoft.Json.Linq;
 
 namespace AlriRa.Teacher.ViewModels.RemoteLive
 {
@@ -128,6 +129,9 @@ namespace AlriRa.Teacher.ViewModels.RemoteLive
             {
                 Log<Default>.Error("获取直播凭证失败:" + sig.Message);
             }
+            // The teacher's name for the chat (the personal center fills it only when opened).
+            var info = await App.Gateway.GetAsync<JObject>(URLs.User.GetBaseInfo).ConfigureAwait(true);
+            UserInfo.TeacherNickName = info.Data?.Value<string>("nickname") ?? UserInfo.TeacherNickName;
 
             LiveIMManager.RecvNewMsgEvent += LiveIMManager_RecvNewMsgEvent;
             LiveIMManager.RecvCmdMsgEvent += LiveIMManager_RecvCmdMsgEvent;

@@ -309,7 +309,7 @@ namespace AlriRa.Teacher.ViewModels.RemoteLive
             }
         }
 
-        protected override void Operate(OperatorType type)
+        protected override async void Operate(OperatorType type)
         {
             switch (type)
             {
@@ -322,6 +322,12 @@ namespace AlriRa.Teacher.ViewModels.RemoteLive
                     setting.ShowDialog();
                     if (setting.IsConfirm)
                     {
+                        var launch = await App.Gateway.PostAsync<bool>(URLs.Live.LaunchSignIn, new { lessonId = LessonId }).ConfigureAwait(true);
+                        if (!launch.IsSuccess)
+                        {
+                            Toast.Show(launch.Message);
+                            break;
+                        }
                         var signInWindow = new StudentSignInWindow { DataContext = signIn, Owner = Window };
                         signIn.Loaded(signInWindow);
                         signInWindow.Show();
@@ -409,7 +415,8 @@ namespace AlriRa.Teacher.ViewModels.RemoteLive
             var result = await App.Gateway.PostAsync<JObject>(URLs.Live.GenerateReport, new { lessonId }).ConfigureAwait(true);
             if (result.IsSuccess)
             {
-                new TeachingReportWindow { DataContext = result.Data, Owner = Application.Current.MainWindow }.Show();
+                // The class window is closed by now: the report belongs to the main window.
+                new TeachingReportWindow { DataContext = result.Data, Owner = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault() }.Show();
             }
             else
             {

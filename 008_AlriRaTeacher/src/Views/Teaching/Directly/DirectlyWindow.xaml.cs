@@ -42,5 +42,10 @@ namespace AlriRa.Teacher.Views.Teaching.Directly
                 Gadgets.Add(new ChromiumGadget(result));
         }
         #endregion
+
+        /// <summary>
+        /// 摄像头：画板上加一个摄像头部件
+        /// </summary>
+        void Camera_Click(object sender, System.Windows.RoutedEventArgs e) => Gadgets.Add(new CameraGadget());
     }
 }
