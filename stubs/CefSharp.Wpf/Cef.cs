@@ -6,6 +6,12 @@ namespace CefSharp
     {
         /// <summary>Folder the page cache would live in. Kept as given; the stand-in writes nothing there.</summary>
         public string CachePath { get; set; }
+
+        /// <summary>Would hand <paramref name="scheme"/> to the engine; with no engine nothing asks its factory.</summary>
+        public void RegisterScheme(CefCustomScheme scheme)
+        {
+            ArgumentNullException.ThrowIfNull(scheme);
+        }
     }
 
     /// <summary>Process-wide start and stop.</summary>

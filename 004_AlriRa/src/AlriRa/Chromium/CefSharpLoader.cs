@@ -21,7 +21,22 @@ namespace AlriRa.Chromium
         {
             if (!Cef.IsInitialized)
             {
-                Cef.Initialize(new CefSettings { CachePath = CachePath });
+                var settings = new CefSettings { CachePath = CachePath };
+                settings.RegisterScheme(new CefCustomScheme { SchemeName = "pack", SchemeHandlerFactory = new PackSchemeHandlerFactory() });
+                Cef.Initialize(settings);
+            }
+        }
+
+        /// <summary>
+        /// Serves the application's pack://application:,,,/ resources (such as its local pages) to
+        /// the browser; the query string is left to the page.
+        /// </summary>
+        private sealed class PackSchemeHandlerFactory : ISchemeHandlerFactory
+        {
+            public IResourceHandler Create(IBrowser browser, IFrame frame, string schemeName, IRequest request)
+            {
+                var info = System.Windows.Application.GetResourceStream(new Uri(request.Url.Split('?')[0]));
+                return ResourceHandler.FromStream(info.Stream, info.ContentType);
             }
         }
 
