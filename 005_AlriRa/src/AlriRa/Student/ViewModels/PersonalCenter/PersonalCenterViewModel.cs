@@ -1575,7 +1575,8 @@ namespace AlriRa.Student.ViewModels.PersonalCenter
         /// </summary>
         private void ReturnBack()
         {
-            (Window.GetWindow(SnackbarFuzi) as MainWindow).SelectedSidebar = new Sidebar(1, "课程", "Curriculum");
+            var mainWindow = (MainWindow)Window.GetWindow(SnackbarFuzi);
+            mainWindow.SelectedSidebar = mainWindow.Sidebars.First();
         }
         /// <summary>
         /// 退出当前用户
