@@ -1,3 +1,5 @@
+using System.Collections.Concurrent;
+using BindingFlags = System.Reflection.BindingFlags;
 using AlriRa.Live.Messenger;
 using AlriRa.Live.Messenger.Messaging;
 using AlriRa.QCloud.TIM;
@@ -46,5 +48,38 @@ public class TimJsonTests
         Assert.Equal(new[] { "u1", "u2" }, received.UserIDs);
         Assert.Null(((object)null).Stringify());
         Assert.Null("not json".Parse<LiveMessage>());
+    }
+
+    [Fact]
+    public async Task A_batch_of_group_tips_reaches_GroupTips_in_its_order()
+    {
+        var order = new ConcurrentQueue<GroupTipType>();
+        EventHandler<GroupTipsElem> onTip = (_, e) =>
+        {
+            if (e.GroupID != "order-room")
+                return;
+            // A slow join: a quit raised beside it on another pool thread would overtake it.
+            if (e.TipType == GroupTipType.Join)
+                Thread.Sleep(100);
+            order.Enqueue(e.TipType);
+        };
+        TIManager.GroupTips += onTip;
+        try
+        {
+            // The native SDK's call, with one member's join and quit in one batch.
+            typeof(TIManager).GetMethod("GroupTipsEvent_Callback", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new object[]
+            {
+                """[{"group_tips_elem_group_id":"order-room","group_tips_elem_tip_type":1},{"group_tips_elem_group_id":"order-room","group_tips_elem_tip_type":2}]""",
+                IntPtr.Zero,
+            });
+            for (int i = 0; i < 100 && order.Count < 2; i++)
+                await Task.Delay(50);
+        }
+        finally
+        {
+            TIManager.GroupTips -= onTip;
+        }
+
+        Assert.Equal(new[] { GroupTipType.Join, GroupTipType.Quit }, order);
     }
 }

@@ -94,15 +94,17 @@ namespace AlriRa.QCloud.TIM
         }
 
         /// <summary>
-        /// The SDK hands over an array of tips; each one is raised on its own.
+        /// The SDK hands over an array of tips; each one is raised on its own, in the array's order,
+        /// on one thread off the SDK's.
         /// </summary>
-        private static void GroupTipsEvent_Callback(string json_group_tip_array, IntPtr user_data)
+        private static async void GroupTipsEvent_Callback(string json_group_tip_array, IntPtr user_data)
         {
+            await TaskScheduler.Default;
             foreach (Newtonsoft.Json.Linq.JToken tip in json_group_tip_array.Parse<Newtonsoft.Json.Linq.JArray>() ?? new Newtonsoft.Json.Linq.JArray())
             {
                 string json = tip.ToString(Formatting.None);
-                Invoke(GroupTips, json);
-                Invoke(GroupNotice, json);
+                Raise(GroupTips, json);
+                Raise(GroupNotice, json);
             }
         }
 
@@ -499,6 +501,11 @@ namespace AlriRa.QCloud.TIM
             // Moves the rest of the work onto the default task scheduler, off the native callback
             // thread.
             await TaskScheduler.Default;
+            Raise(@event, json);
+        }
+
+        private static void Raise<TEventArgs>(this EventHandler<TEventArgs> @event, string json)
+        {
             try
             {
                 // The JSON is parsed even when nobody is subscribed.

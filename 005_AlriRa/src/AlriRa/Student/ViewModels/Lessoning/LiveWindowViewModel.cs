@@ -1143,6 +1143,8 @@ namespace AlriRa.Student.ViewModels.Lessoning
             }
 
             DataManager.Instance.roomId = info.LessonId;
+            DataManager.Instance.IsJustEnter = true;
+            LiveAddress = $"{AppSettings.Student}/#/livePlayer";
 
             EnterAsync();
 
@@ -1625,6 +1627,7 @@ namespace AlriRa.Student.ViewModels.Lessoning
         /// <returns></returns>
         private async void EnterAsync()
         {
+            TIManager.StaticPropertyChanged += TIManager_StaticPropertyChanged;
             int Code = await LiveMessenger.EnterAsync(Role.Member, DataManager.Instance.roomId, DataManager.Instance.userId, GetPersonMembersAsync).ConfigureAwait(false);
             if (Code == 0)
             {
@@ -1639,6 +1642,17 @@ namespace AlriRa.Student.ViewModels.Lessoning
         {
             await LiveMessenger.LeaveAsync(quitGroup).ConfigureAwait(false);
             LiveMessenger.CommandReceived -= LiveIManager_CommandReceived;
+            TIManager.StaticPropertyChanged -= TIManager_StaticPropertyChanged;
+        }
+        /// <summary>
+        /// IM 断线时显示重连，连上后隐藏
+        /// </summary>
+        private void TIManager_StaticPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(TIManager.NetworkStatus) && TIManager.NetworkStatus is not NetworkStatus.Connecting)
+            {
+                IsIMLossed = TIManager.NetworkStatus is not NetworkStatus.Connected;
+            }
         }
         private void LiveIManager_CommandReceived(LiveMember sender, LiveMessage e)
         {
