@@ -1,4 +1,4 @@
-// Stand-in for CefSharp's process-wide Cef entry points: only what a loader needs to start and query it; no browser engine, no cache is written.
+// Stand-in for CefSharp's process-wide Cef entry points: only what a loader needs to start and query it and to register a scheme; no browser engine, no cache is written.
 namespace CefSharp
 {
     /// <summary>Settings handed to <see cref="Cef.Initialize(CefSettings)"/>.</summary>
