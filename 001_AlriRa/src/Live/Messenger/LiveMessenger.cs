@@ -362,6 +362,10 @@ namespace AlriRa.Live.Messenger
             catch (Exception e)
             {
                 Log<Default>.Error("获取群成员信息时产生异常：", e);
+
+                LiveMember self = GetMember(identifier);
+                if (self != null)
+                    Self = self;
             }
         }
 
