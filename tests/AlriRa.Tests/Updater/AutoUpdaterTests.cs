@@ -23,6 +23,7 @@ namespace AlriRa.Tests.Updater
                 File.WriteAllText(Path.Combine(root, "old", "sub", "x.txt"), "x");
                 File.WriteAllText(Path.Combine(root, "old file.dll"), "o");
                 File.WriteAllText(Path.Combine(root, "a.txt"), "a");
+                File.WriteAllText(Path.Combine(root, "kept.dll"), "k");
                 Directory.CreateDirectory(Path.GetDirectoryName(list)!);
                 File.WriteAllText(list, $$"""
                     {
@@ -30,7 +31,7 @@ namespace AlriRa.Tests.Updater
                       "AddFiles": ["{{name}}/f.txt"],
                       "DeleteDirectories": ["{{name}}/old"],
                       "DeleteFiles": ["{{name}}/old file.dll", "{{name}}/missing.dll"],
-                      "MoveFiles": [{ "File": "{{name}}/a.txt", "MoveTo": "{{name}}/b/x.txt" }],
+                      "MoveFiles": [{ "File": "{{name}}/a.txt", "MoveTo": "{{name}}/b/x.txt" }, { "File": "{{name}}/gone.dll", "MoveTo": "{{name}}/kept.dll" }],
                       "ExecuteFiles": ["{{name}}/missing.exe"]
                     }
                     """);
@@ -43,6 +44,8 @@ namespace AlriRa.Tests.Updater
                 Assert.False(File.Exists(Path.Combine(root, "old file.dll")));
                 Assert.False(File.Exists(Path.Combine(root, "a.txt")));
                 Assert.Equal("a", File.ReadAllText(Path.Combine(root, "b", "x.txt")));
+                // A move whose source is gone, as on a rerun, leaves the target in place.
+                Assert.Equal("k", File.ReadAllText(Path.Combine(root, "kept.dll")));
                 Assert.False(File.Exists(list));
             }
             finally
