@@ -261,7 +261,8 @@ public static class BitmapService
         // differs from the bound value, to avoid re-animating the same frame.
         if (d.GetSource() is not null || d.GetSourceCore() != target)
         {
-            var animation = new BitmapFrameAnimation(d.GetUseThumbnail() ? target.Thumbnail : target);
+            // Without Source the binding reads the target property back, so only the frame itself is shown.
+            var animation = new BitmapFrameAnimation(d.GetUseThumbnail() && d.GetSource() is not null ? target.Thumbnail : target);
             var storybaord = new Storyboard();
             Storyboard.SetTarget(animation, d);
             Storyboard.SetTargetProperty(animation, targetProperty);
