@@ -51,8 +51,8 @@ namespace System
                 {
                     builder.AppendFormat(Globalization.CultureInfo.InvariantCulture, "{0:X2}{1}", b, separator);
                 }
-                // The trailing separator is cut off. An empty array with a separator hits a
-                // negative length here and throws.
+                // The trailing separator is cut off. An empty array gives an empty string.
+                if (builder.Length == 0) return string.Empty;
                 return builder.ToString(0, builder.Length - separator.Length);
             }
         }
