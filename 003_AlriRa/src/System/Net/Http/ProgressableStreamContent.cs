@@ -61,7 +61,7 @@ public sealed class ProgressableStreamContent : HttpContent
 
         var buffer = new byte[bufferSize];
         var uploaded = 0;
-        // TryComputeLength always returns true; length is 0 when the inner content has no
+        // The result of TryComputeLength is ignored; length is 0 when the inner content has no
         // Content-Length, so progress then reports (uploaded, 0).
         _ = TryComputeLength(out var length);
 
@@ -111,10 +111,10 @@ public sealed class ProgressableStreamContent : HttpContent
     /// <returns><see langword="true"/>：如果能计算出流的长度；否则为 <see langword="false"/>。</returns>
     protected override bool TryComputeLength(out long length)
     {
-        // Returning true with 0 when the length is unknown means the length is reported as 0
-        // rather than left to chunked transfer.
+        // Returning false with 0 when the length is unknown leaves the length to chunked
+        // transfer rather than reporting it as 0.
         length = content.Headers.ContentLength.GetValueOrDefault();
-        return true;
+        return content.Headers.ContentLength.HasValue;
     }
 
     /// <summary>
