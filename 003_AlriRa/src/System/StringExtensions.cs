@@ -64,7 +64,7 @@ namespace System
             // result is checked again.
             if (!string.Equals(sourceFileName, next, StringComparison.OrdinalIgnoreCase))
                 return next;
-            return GetUniqueFileName($"{Path.GetDirectoryName(sourceFileName)}\\{Path.GetFileNameWithoutExtension(sourceFileName)} (1){Path.GetExtension(sourceFileName)}");
+            return GetUniqueFileName(Path.Combine(Path.GetDirectoryName(sourceFileName), $"{Path.GetFileNameWithoutExtension(sourceFileName)} (1){Path.GetExtension(sourceFileName)}"));
         }
 
         public static string ToBase64String(this string s, Base64FormattingOptions options = Base64FormattingOptions.None)
