@@ -115,7 +115,7 @@ namespace AlriRa.Net.Http
         protected override bool TryComputeLength(out long length)
         {
             length = content.Headers.ContentLength.GetValueOrDefault();
-            return true;
+            return content.Headers.ContentLength.HasValue;
         }
 
         /// <summary>
