@@ -77,16 +77,16 @@ namespace AlriRa.Windows.Controls
 
         /// <summary>
         /// This runs only on a change. The default is true, so the MouseMove handler is attached
-        /// only after the value goes from false back to true.
+        /// only once the value is set to false.
         /// </summary>
         private static void OnIsEnabledMouseDragSelectionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d is ListBox obj)
             {
                 if ((bool)e.NewValue)
-                    WeakEventManager<UIElement, MouseEventArgs>.AddHandler(obj, "MouseMove", ListBox_MouseMove);
-                else
                     WeakEventManager<UIElement, MouseEventArgs>.RemoveHandler(obj, "MouseMove", ListBox_MouseMove);
+                else
+                    WeakEventManager<UIElement, MouseEventArgs>.AddHandler(obj, "MouseMove", ListBox_MouseMove);
             }
         }
 
@@ -144,11 +144,11 @@ namespace AlriRa.Windows.Controls
                 bool isSelectedAll = obj.SelectedItems.Count == obj.Items.Count;
 
                 // A single add that completes the selection arms the flag, so the IsSelectedAll of
-                // true set next does not call SelectAll again. A single removal that breaks it
+                // true set next does not call SelectAll again. Any removal that breaks it
                 // disarms the flag, so the false set next keeps the remaining items selected.
                 if (isSelectedAll && e.AddedItems.Count == 1)
                     obj.SetCanUnselectAll(true);
-                else if (!isSelectedAll && e.RemovedItems.Count == 1)
+                else if (!isSelectedAll)
                     obj.SetCanUnselectAll(false);
 
                 // SetCurrentValue keeps any binding on IsSelectedAll in place.
