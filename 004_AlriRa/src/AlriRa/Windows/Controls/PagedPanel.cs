@@ -132,7 +132,7 @@ namespace AlriRa.Windows.Controls
             if (itemUICount <= 0)
                 return;
 
-            var position = e.Position;
+            var position = e.Action == NotifyCollectionChangedAction.Move ? e.OldPosition : e.Position;
             int childIndex = position.Offset == 0 ? position.Index : position.Index + 1;
 
             // A position past the realized children has nothing to remove.
