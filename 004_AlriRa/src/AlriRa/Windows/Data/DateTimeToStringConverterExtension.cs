@@ -31,19 +31,18 @@ namespace AlriRa.Windows.Data
                     return string.Format("{0} 小时前", offset.Hours);
                 }
                 string result;
-                switch (offset.Days)
+                switch ((DateTime.Now.Date - time.Date).Days)
                 {
                     case 0:
-                        // Days is 0 for anything from 12 to 24 hours old, even when that time was
-                        // on the previous calendar day. "hh" is a 12-hour clock with no AM/PM
-                        // mark.
-                        result = time.ToString("今天 hh:mm", CultureInfo.InvariantCulture);
+                        // The day count compares calendar dates, so 0 means the same calendar
+                        // day. "HH" is a 24-hour clock.
+                        result = time.ToString("今天 HH:mm", CultureInfo.InvariantCulture);
                         break;
                     case 1:
-                        result = time.ToString("昨天 hh:mm", CultureInfo.InvariantCulture);
+                        result = time.ToString("昨天 HH:mm", CultureInfo.InvariantCulture);
                         break;
                     default:
-                        result = time.ToString("MM/dd hh:mm", CultureInfo.InvariantCulture);
+                        result = time.ToString("MM/dd HH:mm", CultureInfo.InvariantCulture);
                         break;
                 }
                 return result;
