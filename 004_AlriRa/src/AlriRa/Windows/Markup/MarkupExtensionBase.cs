@@ -34,7 +34,7 @@ namespace AlriRa.Windows.Markup
 		/// 表示值的依赖属性。
 		/// </summary>
 		public static readonly DependencyProperty ValueProperty =
-			DependencyProperty.RegisterAttached("Value", typeof(T), typeof(MarkupExtensionBase), new PropertyMetadata(default(T)));
+			DependencyProperty.RegisterAttached("Value", typeof(T), typeof(MarkupExtensionBase<T>), new PropertyMetadata(default(T)));
 
 		/// <summary>
 		/// Holds the constructor argument. TryGetValue produces a value only when this is a
