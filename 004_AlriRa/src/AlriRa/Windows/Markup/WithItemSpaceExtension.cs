@@ -42,8 +42,7 @@ namespace AlriRa.Windows.Markup
                         throw new NotSupportedException("此标记扩展仅允许应用于 UniformGrid 及其派生类的 Rows 或 Columns 依赖属性。");
                     }
 
-                    // Unloaded removes both handlers again, so a grid that is reloaded no longer
-                    // tracks its size.
+                    // Unloaded detaches the size handler until the grid is loaded again.
                     grid.Unloaded += UniformGrid_Unloaded;
                     grid.SizeChanged += UniformGrid_SizeChanged;
                     // On first use ActualHeight or ActualWidth is usually 0, which gives 1; the
@@ -88,8 +87,16 @@ namespace AlriRa.Windows.Markup
         /// <param name="e">事件数据。</param>
         private void UniformGrid_Unloaded(object sender, RoutedEventArgs e)
         {
-            (sender as UniformGrid)!.Unloaded -= UniformGrid_Unloaded;
             (sender as UniformGrid)!.SizeChanged -= UniformGrid_SizeChanged;
+            (sender as UniformGrid)!.Loaded -= UniformGrid_Loaded;
+            (sender as UniformGrid)!.Loaded += UniformGrid_Loaded;
+        }
+
+        private void UniformGrid_Loaded(object sender, RoutedEventArgs e)
+        {
+            (sender as UniformGrid)!.Loaded -= UniformGrid_Loaded;
+            (sender as UniformGrid)!.SizeChanged -= UniformGrid_SizeChanged;
+            (sender as UniformGrid)!.SizeChanged += UniformGrid_SizeChanged;
         }
 
         /// <summary>
