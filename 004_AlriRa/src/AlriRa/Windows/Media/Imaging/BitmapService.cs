@@ -204,7 +204,8 @@ namespace AlriRa.Windows.Media.Imaging
 			// step is skipped.
 			if (GetSource(d) is not null || (object)GetSourceCore(d) != bitmapFrame)
 			{
-				var animation = new BitmapFrameAnimation(GetUseThumbnail(d) ? bitmapFrame.Thumbnail : bitmapFrame);
+				// Without Source, the target supplies the decoder, so it keeps the full frame.
+				var animation = new BitmapFrameAnimation(GetUseThumbnail(d) && GetSource(d) is not null ? bitmapFrame.Thumbnail : bitmapFrame);
 				// The frame is applied as an animated value, which takes precedence over the
 				// target's local value. The storyboard's default HoldEnd keeps it after the
 				// zero-length animation ends.
