@@ -48,7 +48,7 @@ namespace AlriRa.Windows
                     if (old[i] != @new[i])
                         if (@new[i])
                             d.SetValue(AreAnyDeviceOverPropertyKey, true);
-                        else
+                        else if (!@new.Contains(true))
                             d.ClearValue(AreAnyDeviceOverPropertyKey);
         }));
 
@@ -118,7 +118,7 @@ namespace AlriRa.Windows
                     // The mirror binding is left in place. Its callback checks
                     // GetIsEnabledTouchScroll, so it does nothing once this is off.
                     d.ClearValue(ScrollViewer.PanningModeProperty);
-                    UnsubscribeManipulationEvents(element);
+                    element.ManipulationBoundaryFeedback -= UIElement_ManipulationBoundaryFeedback;
                 }
             }));
 
