@@ -85,6 +85,8 @@ namespace System.Collections.ObjectModel
         [field: NonSerialized]
         public event EventHandler<ItemPropertyChangedEventArgs<T>>? ItemPropertyChanged;
 
+        private readonly List<T> subscribedItems = new();
+
         public ItemObservableCollection() { }
 
         public ItemObservableCollection(List<T> list)
@@ -112,10 +114,18 @@ namespace System.Collections.ObjectModel
         /// <param name="e"></param>
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
-            // Reset events carry no item lists, so every current item is resubscribed. Removing
-            // first keeps one handler per item even if it was already subscribed.
+            // Reset events carry no item lists, so previously subscribed items are unsubscribed
+            // and every current item is resubscribed. Removing first keeps one handler per item
+            // even if it was already subscribed.
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
+                foreach (var oldItem in subscribedItems)
+                {
+                    WeakEventManager<INotifyPropertyChanged, PropertyChangedEventArgs>.RemoveHandler(oldItem, "PropertyChanged", OnItemPropertyChanged);
+                }
+
+                subscribedItems.Clear();
+
                 foreach (var item in Items)
                 {
                     if (item is not null)
@@ -124,6 +134,7 @@ namespace System.Collections.ObjectModel
 
                         WeakEventManager<INotifyPropertyChanged, PropertyChangedEventArgs>.RemoveHandler(t, "PropertyChanged", OnItemPropertyChanged);
                         WeakEventManager<INotifyPropertyChanged, PropertyChangedEventArgs>.AddHandler(t, "PropertyChanged", OnItemPropertyChanged);
+                        subscribedItems.Add(t);
                     }
                 }
             }
@@ -141,6 +152,7 @@ namespace System.Collections.ObjectModel
                             // An item added twice through Add gets two handlers and raises
                             // ItemPropertyChanged twice per change.
                             WeakEventManager<INotifyPropertyChanged, PropertyChangedEventArgs>.AddHandler(t, "PropertyChanged", OnItemPropertyChanged);
+                            subscribedItems.Add(t);
                         }
                     }
                 }
@@ -152,6 +164,7 @@ namespace System.Collections.ObjectModel
                         if (oldItem is T t)
                         {
                             WeakEventManager<INotifyPropertyChanged, PropertyChangedEventArgs>.RemoveHandler(t, "PropertyChanged", OnItemPropertyChanged);
+                            subscribedItems.Remove(t);
                         }
                     }
                 }
