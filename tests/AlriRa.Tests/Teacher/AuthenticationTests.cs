@@ -12,6 +12,7 @@ public class AuthenticationTests
     {
         IAuthorizationProvider provider = new AuthorizationProvider();
         Settings.Default.IsAutoLogin = true;
+        Settings.Default.UserName = "13800000000";
 
         // The gateway passes on the Authorization header of a response.
         provider.Invalidate("Bearer t0k3n");
@@ -19,6 +20,8 @@ public class AuthenticationTests
         Assert.Equal(("Bearer", "t0k3n"), (Settings.Default.TokenScheme, Settings.Default.Token));
         Assert.Equal(new AuthenticationHeaderValue("Bearer", "t0k3n"), provider.Authentication);
         Assert.True(Settings.Default.IsAutoLogin);
+        // A setting not named in the save stays pending for its own save.
+        Assert.True(Settings.Default.PropertyValues[nameof(Settings.Default.UserName)].IsDirty);
 
         // A value that is no header (the page's "invalidate token" with nothing) signs out.
         provider.Invalidate(null);

@@ -361,11 +361,14 @@ namespace System.Configuration
                 }
             }
 
-            // Clears IsDirty on every value, including ones not in propertyNames. With an empty
-            // list nothing is written, but all flags are still cleared.
+            // Clears IsDirty only on the values named in propertyNames; other values keep their
+            // flags for a later save. With an empty list nothing is written or cleared.
             foreach (SettingsPropertyValue value in settings.PropertyValues)
             {
-                value.IsDirty = false;
+                if (propertyNames.Contains(value.Name))
+                {
+                    value.IsDirty = false;
+                }
             }
         }
 
