@@ -76,6 +76,28 @@ public static partial class DropTargetHelper
 
     #endregion
 
+    #region Nested type: Win32Point
+
+    /// <summary>
+    ///     以整数坐标表示的点结构体，与本机 <c>POINT</c> 布局一致。
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    private struct Win32Point
+    {
+        public int x;
+        public int y;
+    }
+
+    /// <summary>
+    ///     将 <see cref="Point" /> 转换为 <see cref="Win32Point" />。
+    /// </summary>
+    private static Win32Point ToWin32Point(Point point)
+    {
+        return new Win32Point { x = (int) point.X, y = (int) point.Y };
+    }
+
+    #endregion
+
     #region Nested type: NativeMethods
 
     /// <summary>
@@ -129,7 +151,7 @@ public static partial class DropTargetHelper
         /// <param name="effects">
         ///     拖拽数据对象的数据操作 <see cref="DragDropEffects" />。
         /// </param>
-        void DragEnter([In] nint hWndTarget, [In, MarshalAs(UnmanagedType.Interface)] IComDataObject dataObject, [In] ref Point point,
+        void DragEnter([In] nint hWndTarget, [In, MarshalAs(UnmanagedType.Interface)] IComDataObject dataObject, [In] ref Win32Point point,
                        [In] DragDropEffects effects);
 
         /// <summary>
@@ -145,9 +167,9 @@ public static partial class DropTargetHelper
         /// </param>
         /// <param name="effects">
         ///     拖拽图像包含的要显示的数据操作 <see cref="DragDropEffects" />，此类型与
-        ///     <see cref="DragEnter(nint, IComDataObject, ref Point, DragDropEffects)" /> 设置的类型一致。
+        ///     <see cref="DragEnter(nint, IComDataObject, ref Win32Point, DragDropEffects)" /> 设置的类型一致。
         /// </param>
-        void DragOver([In] ref Point point, [In] DragDropEffects effects);
+        void DragOver([In] ref Win32Point point, [In] DragDropEffects effects);
 
         /// <summary>
         ///     使用拖拽图像的帮助在拖拽操作中扮演着拖拽线索的角色，当光标完成了有效的释放操作。
@@ -161,7 +183,7 @@ public static partial class DropTargetHelper
         /// <param name="effects">
         ///     拖拽数据对象的数据操作 <see cref="DragDropEffects" />。
         /// </param>
-        void Drop([In, MarshalAs(UnmanagedType.Interface)] IComDataObject dataObject, [In] ref Point point, [In] DragDropEffects effects);
+        void Drop([In, MarshalAs(UnmanagedType.Interface)] IComDataObject dataObject, [In] ref Win32Point point, [In] DragDropEffects effects);
 
         /// <summary>
         ///     修改在拖拽图像切换到帮手控制的拖拽数据剪切后。
@@ -198,7 +220,7 @@ public static partial class DropTargetHelper
         e.Effects = e.AllowedEffects & effects;
         // The point comes from a private field of the event arguments and is passed to the shell
         // helper as the cursor position.
-        var point = e.GetDropPoint();
+        var point = ToWin32Point(e.GetDropPoint());
         // The data is cast to the COM interface with as, so null is passed if the data is not a
         // COM data object.
         dropTargetHelper.DragEnter(e.EnsureTargetHandle(), e.Data as IComDataObject, ref point, e.Effects);
@@ -244,7 +266,7 @@ public static partial class DropTargetHelper
         // Effects is restricted to AllowedEffects, but the native call below receives the unmasked
         // effects argument.
         e.Effects = e.AllowedEffects & effects;
-        var point = e.GetDropPoint();
+        var point = ToWin32Point(e.GetDropPoint());
         dropTargetHelper.DragOver(ref point, effects);
 
         return e;
@@ -269,7 +291,7 @@ public static partial class DropTargetHelper
         // The native Drop below also receives the raw effects, not the masked e.Effects.
         e.Effects = e.AllowedEffects & effects;
         var data  = e.Data as IComDataObject;
-        var point = e.GetDropPoint();
+        var point = ToWin32Point(e.GetDropPoint());
         dropTargetHelper.Drop(data, ref point, effects);
 
         return e;
