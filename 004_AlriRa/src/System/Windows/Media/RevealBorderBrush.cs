@@ -116,7 +116,10 @@ public sealed class RevealBorderBrush : MarkupExtension
 						Mouse.AddPreviewMouseMoveHandler(w, Window_PreviewMouseMove);
 
 						// 记录当前调用。
-						entities.Add(new Entity(fe, brush));
+						Entity entity = new(fe, brush);
+						entities.Add(entity);
+						fe.Unloaded += (_, _) => { if (entities.Remove(entity)) Mouse.RemovePreviewMouseMoveHandler(w, Window_PreviewMouseMove); };
+						fe.Loaded += (_, _) => { if (!entities.Contains(entity)) { entities.Add(entity); Mouse.AddPreviewMouseMoveHandler(w, Window_PreviewMouseMove); } };
 
 						// 返回该笔刷。
 						return brush;
