@@ -19,10 +19,13 @@ public static class Awaitable
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public static TaskSchedulerAwaiter GetAwaiter(this IDispatcherObject dispatcherObject)
 	{
-		// This replaces the calling thread's synchronization context, and the next line reads it,
-		// so the two must stay in this order.
+		// This briefly replaces the calling thread's synchronization context, and the next line reads it,
+		// so the two must stay in this order; the original context is restored afterwards.
+		SynchronizationContext previous = SynchronizationContext.Current;
 		SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(dispatcherObject.Dispatcher, DispatcherPriority.Normal));
-		return new TaskSchedulerAwaiter(TaskScheduler.FromCurrentSynchronizationContext());
+		TaskScheduler scheduler = TaskScheduler.FromCurrentSynchronizationContext();
+		SynchronizationContext.SetSynchronizationContext(previous);
+		return new TaskSchedulerAwaiter(scheduler);
 	}
 
 	/// <summary>
@@ -33,8 +36,11 @@ public static class Awaitable
 	public static CancelableTaskSchedulerAwaiter SwitchTo(this IDispatcherObject dispatcherObject, CancellationToken cancellationToken)
 	{
 		// As in GetAwaiter, continuations are posted to the object's dispatcher at Normal
-		// priority, and the token can end the wait.
+		// priority, and the token can end the wait; the caller's context is restored.
+		SynchronizationContext previous = SynchronizationContext.Current;
 		SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(dispatcherObject.Dispatcher, DispatcherPriority.Normal));
-		return new CancelableTaskSchedulerAwaiter(TaskScheduler.FromCurrentSynchronizationContext(), cancellationToken);
+		TaskScheduler scheduler = TaskScheduler.FromCurrentSynchronizationContext();
+		SynchronizationContext.SetSynchronizationContext(previous);
+		return new CancelableTaskSchedulerAwaiter(scheduler, cancellationToken);
 	}
 }
