@@ -387,6 +387,7 @@ namespace AlriRa.Student.ViewModels.LoginRegister
             // and the button.
             if (result.Code == 700)
             {
+                _timerQrCode.Stop();
                 IsScaned = false;
                 IsShowRefreshQrCodeButton = true;
                 QrCodeOpacity = 0.05;
@@ -414,6 +415,7 @@ namespace AlriRa.Student.ViewModels.LoginRegister
 
             if (result.Code == 704)
             {
+                _timerQrCode.Stop();
                 IsScaned = false;
                 IsShowRefreshQrCodeButton = true;
                 QrCodeOpacity = 0.05;
@@ -848,8 +850,13 @@ namespace AlriRa.Student.ViewModels.LoginRegister
                         }
                         else
                         {
+                            UserOperationType = UserOperationType.PasswordLogin;
                             ErrorMessageReturn(result1.Message);
                         }
+                    }
+                    else
+                    {
+                        UserOperationType = UserOperationType.PasswordLogin;
                     }
                 }
                 else
