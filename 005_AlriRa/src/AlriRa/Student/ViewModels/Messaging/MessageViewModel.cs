@@ -19,12 +19,14 @@ using System.Windows.Controls;
 namespace AlriRa.Student.ViewModels.Messaging
 { public sealed class MessageViewModel
 	{ public static bool IsIMLogined;
+		private static int _userSigRetryCount;
 
 		public static async void GetUserSig()
 		{ try
 			{ var result = await GatewayFactory.GetAsync<TRTCInfo>(URLs.Live.GetUserSig).ConfigureAwait(false);
 				if (result.IsSuccess)
-				{ var data = result.Data;
+				{ _userSigRetryCount = 0;
+					var data = result.Data;
 					if (data != null)
 					{ DataManager.Instance.Upgrade(data);
 
@@ -36,13 +38,19 @@ namespace AlriRa.Student.ViewModels.Messaging
 				}
 				else
 				{ Log<Default>.Error($"获取 UserSig 密钥时发生错误：{result.Message}");
-					// A failed response retries at once with no delay or limit; only an exception
-					// or a null Data ends the chain.
-					GetUserSig();
+					// A failed response retries up to three times, 512 ms apart; an exception,
+					// a null Data or the last failed retry ends the chain.
+					if (_userSigRetryCount++ < 3)
+					{ await Task.Delay(512).ConfigureAwait(false);
+						GetUserSig();
+						return;
+					}
+					_userSigRetryCount = 0;
 					return;
 				}
 			} catch (Exception ex)
-			{ Log<Default>.Error($"获取 UserSig 密钥时产生异常", ex);
+			{ _userSigRetryCount = 0;
+				Log<Default>.Error($"获取 UserSig 密钥时产生异常", ex);
 			}
 		}
 
