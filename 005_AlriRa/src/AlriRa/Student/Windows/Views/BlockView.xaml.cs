@@ -83,7 +83,8 @@ namespace AlriRa.Student.Windows.Views
                 }
                 else if (routedCommand == SureSubjects)
                 {
-                    var grades = blockView.Grades!;
+                    var grades = blockView.Grades;
+                    if (grades is null) return;
                     var result = new List<string>();
                     for (int i = 0; i < grades.Count; i++)
                     {
