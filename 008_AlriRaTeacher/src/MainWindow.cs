@@ -401,9 +401,10 @@ namespace AlriRa.Teacher
             personal.ShowReallyName = UserInfo.TeacherName;
             personal.ReallyPhoneNumber = UserInfo.TeacherPhoneNumber;
             // This masks four digits after the first three: "13812345678" becomes "138****5678".
-            // The phone number must be non-null and have at least 7 characters, otherwise Remove
-            // throws.
-            personal.ShowNewPhoneNumber = UserInfo.TeacherPhoneNumber.Remove(3, 4).Insert(3, "****");
+            // A number that is null or shorter than 7 characters is shown as it is.
+            personal.ShowNewPhoneNumber = UserInfo.TeacherPhoneNumber != null && UserInfo.TeacherPhoneNumber.Length >= 7
+                ? UserInfo.TeacherPhoneNumber.Remove(3, 4).Insert(3, "****")
+                : UserInfo.TeacherPhoneNumber;
             personal.ShowTeacherInformation = UserInfo.TeacherIntroduce;
             // An empty or null province gives an empty area. Otherwise the province is followed by
             // the filtered city and town, e.g. "北京市" + " - 朝阳区".
