@@ -1670,12 +1670,12 @@ namespace AlriRa.Teacher.ViewModels.PersonalCenter
             {
                 // IndexOf gives -1 when the stored province is not in the list. The dependent
                 // lists and indices are then cleared so cities of another province are not shown.
-                SelectedProvinceIndex = Provinces.IndexOf(UserInfo.TeacherProvince);
+                SelectedProvinceIndex = Provinces?.IndexOf(UserInfo.TeacherProvince) ?? -1;
                 if(SelectedProvinceIndex<0)
                 {
                     SelectedLevelCityIndex = -1;
-                    LevelCities.Clear();
-                    CountryCities.Clear();
+                    LevelCities?.Clear();
+                    CountryCities?.Clear();
                     SelectedCountryCityIndex = -1;
                 }
             }
