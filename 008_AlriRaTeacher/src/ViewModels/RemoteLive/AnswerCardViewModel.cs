@@ -597,8 +597,10 @@ namespace AlriRa.Teacher.ViewModels.RemoteLive
             //统计结果，选中几个为正确选项并统计正确率。
             if (Type == 1 || Type == 0)
             {
-                // IsRight flags are not cleared first, so a row marked on an earlier run stays
+                // IsRight flags are cleared first, so only the row for the current answer stays
                 // marked if the teacher picks a different answer.
+                foreach (var item in AnswerInfos)
+                    item.IsRight = false;
                 foreach (var item in AnswerInfos)
                 {
                     if (item.OptionName == Answers[0])
