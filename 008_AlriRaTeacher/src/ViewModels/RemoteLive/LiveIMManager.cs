@@ -175,7 +175,7 @@ namespace AlriRa.Teacher.ViewModels.RemoteLive
                 if (groupMembers != null && groupMembers.MemeberInfos != null && groupMembers.MemeberInfos.Count > 0)
                 {
                     //找出群主加入全局静态变量
-                    var teacherInfo = groupMembers.MemeberInfos.Where(x => x.MemberRole == GroupMemberRole.Admin).FirstOrDefault();
+                    var teacherInfo = groupMembers.MemeberInfos.Where(x => x.MemberRole == GroupMemberRole.Owner).FirstOrDefault();
                     DataManager.Instance.MainTeacherId = teacherInfo?.Identifier;
 
                     var teacherInfos = groupMembers.MemeberInfos.Where(x => x.NameCard == "admin" || x.NameCard == "normal")//是老师
