@@ -132,14 +132,17 @@ namespace AlriRa.Teacher.Views.Teaching.Sketchpad
         {
             try
             {
-                // A null argument makes FromObject throw; the action overload then swallows it and
-                // still reports success.
+                // A null argument makes FromObject throw; the action overload then reports the
+                // failure to the page.
                 var result = JToken.FromObject(e!).ToObject<T>();
                 if (uiAccess) Dispatcher.Invoke(action, result);
                 else action(result);
             }
-            catch (Exception) { /* 可不做任何处理 */ }
-            // Success is reported even when conversion or the action failed.
+            catch (Exception exception)
+            {
+                return new JavascriptResponse { Success = false, Message = "异常", Result = exception.Message };
+            }
+            // Success is reported only when conversion and the action completed.
             return new JavascriptResponse { Success = true };
         }
 
