@@ -330,9 +330,11 @@ namespace AlriRa.Student
             personal.ShowGender = UserInfo.StudentGender;
             personal.ShowReallyName = UserInfo.StudentName;
             personal.ReallyPhoneNumber = UserInfo.StudentPhoneNumber;
-            // Masks digits 4 to 7 of the phone number; "13812345678" becomes "138****5678". This
-            // throws if the number is shorter than 7 characters or null.
-            personal.ShowNewPhoneNumber = UserInfo.StudentPhoneNumber.Remove(3, 4).Insert(3, "****");
+            // Masks digits 4 to 7 of the phone number; "13812345678" becomes "138****5678". A
+            // number that is null or shorter than 7 characters is shown as it is.
+            personal.ShowNewPhoneNumber = UserInfo.StudentPhoneNumber != null && UserInfo.StudentPhoneNumber.Length >= 7
+                ? UserInfo.StudentPhoneNumber.Remove(3, 4).Insert(3, "****")
+                : UserInfo.StudentPhoneNumber;
             personal.ShowTeachingSubjects = UserInfo.StudentingSubjects;
             personal.ShowTeacherInformation = UserInfo.StudentIntroduce;
             // The area is empty when there is no province; otherwise the province is followed by
