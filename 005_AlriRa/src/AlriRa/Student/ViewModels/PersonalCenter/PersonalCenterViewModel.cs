@@ -2312,14 +2312,14 @@ namespace AlriRa.Student.ViewModels.PersonalCenter
                 case "AreaPopup":
                     // When the saved province is found, the method returns and the city and county
                     // lists stay as they are. Only an unknown province clears the lower levels.
-                    SelectedProvinceIndex = Provinces.IndexOf(UserInfo.StudentProvince);
+                    SelectedProvinceIndex = Provinces?.IndexOf(UserInfo.StudentProvince) ?? -1;
                     if (SelectedProvinceIndex >= 0)
                     {
                         return;
                     }
                     SelectedLevelCityIndex = -1;
-                    LevelCities.Clear();
-                    CountryCities.Clear();
+                    LevelCities?.Clear();
+                    CountryCities?.Clear();
                     SelectedCountryCityIndex = -1;
                     break;
                 case "SubjectsPopup":
