@@ -359,7 +359,7 @@ namespace AlriRa.Updater
                 {
                     var from = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, item.File!);
                     var to = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, item.MoveTo!);
-                    if (File.Exists(to)) File.Delete(to);
+                    if (File.Exists(from) && File.Exists(to)) File.Delete(to);
                     if (File.Exists(from)) File.Move(from, to);
                 }
             }
