@@ -204,7 +204,7 @@ namespace System.Drawing
     }
 } // namespace System.Drawing
 
-#if !ALRIRA_COMMUNAL // the same ProcessExtensions is built from 003_AlriRa/src/System/Diagnostics/ProcessExtensions.cs
+#if !ALRIRA_COMMUNAL // the same ProcessExtensions is built from src/System/Diagnostics/ProcessExtensions.cs
 namespace System.Diagnostics
 {
     [EditorBrowsable(EditorBrowsableState.Never)]
