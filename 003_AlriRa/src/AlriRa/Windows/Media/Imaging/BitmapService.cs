@@ -215,7 +215,7 @@ public static class BitmapService
             throw new NotImplementedException($"目标属性类型“{imageSource.GetType().FullName}”不是“{typeof(BitmapImage).FullName}”、“{typeof(BitmapFrame).FullName}”或从其派生的类型。");
 
     /// <summary>
-    /// 使用生成该图像的当前图像源选择 BitmaoFrame 对象。
+    /// 使用生成该图像的当前图像源选择 BitmapFrame 对象。
     /// </summary>
     /// <param name="d"></param>
     private static void SelectBitmapFrame(this DependencyObject d)
@@ -263,15 +263,15 @@ public static class BitmapService
         {
             // Without Source the binding reads the target property back, so only the frame itself is shown.
             var animation = new BitmapFrameAnimation(d.GetUseThumbnail() && d.GetSource() is not null ? target.Thumbnail : target);
-            var storybaord = new Storyboard();
+            var storyboard = new Storyboard();
             Storyboard.SetTarget(animation, d);
             Storyboard.SetTargetProperty(animation, targetProperty);
             // Animation and storyboard are frozen before Begin so they can be shared and not
             // changed afterwards.
             animation.Freeze();
-            storybaord.Children.Add(animation);
-            storybaord.Freeze();
-            storybaord.Begin();
+            storyboard.Children.Add(animation);
+            storyboard.Freeze();
+            storyboard.Begin();
         }
     }
     #endregion
