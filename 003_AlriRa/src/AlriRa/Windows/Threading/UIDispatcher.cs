@@ -126,10 +126,8 @@ public static class UIDispatcher
 
         internal Worker(Action<T> action, T e)
         {
-            var _action = action;
-            var _e = e;
-            this.action = _action;
-            this.e = _e;
+            this.action = action;
+            this.e = e;
         }
 
         internal void Start()

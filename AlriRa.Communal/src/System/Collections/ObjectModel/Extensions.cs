@@ -130,11 +130,9 @@ namespace System.Collections.ObjectModel
                 {
                     if (item is not null)
                     {
-                        var t = item;
-
-                        WeakEventManager<INotifyPropertyChanged, PropertyChangedEventArgs>.RemoveHandler(t, "PropertyChanged", OnItemPropertyChanged);
-                        WeakEventManager<INotifyPropertyChanged, PropertyChangedEventArgs>.AddHandler(t, "PropertyChanged", OnItemPropertyChanged);
-                        subscribedItems.Add(t);
+                        WeakEventManager<INotifyPropertyChanged, PropertyChangedEventArgs>.RemoveHandler(item, "PropertyChanged", OnItemPropertyChanged);
+                        WeakEventManager<INotifyPropertyChanged, PropertyChangedEventArgs>.AddHandler(item, "PropertyChanged", OnItemPropertyChanged);
+                        subscribedItems.Add(item);
                     }
                 }
             }
