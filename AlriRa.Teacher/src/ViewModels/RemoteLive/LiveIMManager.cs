@@ -147,7 +147,7 @@ namespace AlriRa.Teacher.ViewModels.RemoteLive
                         {
                             foreach (var n in notifJson)
                             {
-                                if (n.Code == 12)//开启直播
+                                if (n.Code == CmdType.LiveStart)//开启直播
                                 {
                                     RecvCmdMsgEvent?.Invoke(null, new Tuple<LiveMessage, StudentInfo>(n, null));
                                     return;
