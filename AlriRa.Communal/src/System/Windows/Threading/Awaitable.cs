@@ -19,13 +19,7 @@ public static class Awaitable
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public static TaskSchedulerAwaiter GetAwaiter(this IDispatcherObject dispatcherObject)
 	{
-		// This briefly replaces the calling thread's synchronization context, and the next line reads it,
-		// so the two must stay in this order; the original context is restored afterwards.
-		SynchronizationContext previous = SynchronizationContext.Current;
-		SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(dispatcherObject.Dispatcher, DispatcherPriority.Normal));
-		TaskScheduler scheduler = TaskScheduler.FromCurrentSynchronizationContext();
-		SynchronizationContext.SetSynchronizationContext(previous);
-		return new TaskSchedulerAwaiter(scheduler);
+		return new TaskSchedulerAwaiter(GetScheduler(dispatcherObject));
 	}
 
 	/// <summary>
@@ -36,11 +30,20 @@ public static class Awaitable
 	public static CancelableTaskSchedulerAwaiter SwitchTo(this IDispatcherObject dispatcherObject, CancellationToken cancellationToken)
 	{
 		// As in GetAwaiter, continuations are posted to the object's dispatcher at Normal
-		// priority, and the token can end the wait; the caller's context is restored.
+		// priority, and the token can end the wait.
+		return new CancelableTaskSchedulerAwaiter(GetScheduler(dispatcherObject), cancellationToken);
+	}
+
+	/// <summary>
+	/// A scheduler that posts to the object's dispatcher at Normal priority. The calling thread's
+	/// synchronization context is replaced only while the scheduler is made, then restored.
+	/// </summary>
+	private static TaskScheduler GetScheduler(IDispatcherObject dispatcherObject)
+	{
 		SynchronizationContext previous = SynchronizationContext.Current;
 		SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(dispatcherObject.Dispatcher, DispatcherPriority.Normal));
 		TaskScheduler scheduler = TaskScheduler.FromCurrentSynchronizationContext();
 		SynchronizationContext.SetSynchronizationContext(previous);
-		return new CancelableTaskSchedulerAwaiter(scheduler, cancellationToken);
+		return scheduler;
 	}
 }
