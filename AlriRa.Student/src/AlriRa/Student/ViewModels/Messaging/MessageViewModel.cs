@@ -19,14 +19,12 @@ using System.Windows.Controls;
 namespace AlriRa.Student.ViewModels.Messaging
 { public sealed class MessageViewModel
 	{ public static bool IsIMLogined;
-		private static int _userSigRetryCount;
 
-		public static async void GetUserSig()
+		public static async void GetUserSig(int retries = 0)
 		{ try
 			{ var result = await GatewayFactory.GetAsync<TRTCInfo>(URLs.Live.GetUserSig).ConfigureAwait(false);
 				if (result.IsSuccess)
-				{ _userSigRetryCount = 0;
-					var data = result.Data;
+				{ var data = result.Data;
 					if (data != null)
 					{ DataManager.Instance.Upgrade(data);
 
@@ -40,17 +38,14 @@ namespace AlriRa.Student.ViewModels.Messaging
 				{ Log<Default>.Error($"获取 UserSig 密钥时发生错误：{result.Message}");
 					// A failed response retries up to three times, 512 ms apart; an exception,
 					// a null Data or the last failed retry ends the chain.
-					if (_userSigRetryCount++ < 3)
+					if (retries < 3)
 					{ await Task.Delay(512).ConfigureAwait(false);
-						GetUserSig();
-						return;
+						GetUserSig(retries + 1);
 					}
-					_userSigRetryCount = 0;
 					return;
 				}
 			} catch (Exception ex)
-			{ _userSigRetryCount = 0;
-				Log<Default>.Error($"获取 UserSig 密钥时产生异常", ex);
+			{ Log<Default>.Error($"获取 UserSig 密钥时产生异常", ex);
 			}
 		}
 
