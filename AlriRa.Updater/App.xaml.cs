@@ -430,7 +430,7 @@ namespace AlriRa.Updater
                     var source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file.File);
                     var destination = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file.MoveTo);
 
-                    if (File.Exists(destination))
+                    if (File.Exists(source) && File.Exists(destination))
                     {
                         File.Delete(destination); // 必须先删除
                     }
