@@ -1,27 +1,19 @@
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
+using System;
 using System.Windows;
 using System.Windows.Threading;
 
 namespace AlriRa.ComponentModel
 {
     /// <summary>
-    /// Base of the view models: property change notification and the dispatcher of the UI thread
-    /// that created the view model.
+    /// Base of the view models: property change notification (<see cref="ObservableObject"/>) and
+    /// the dispatcher of the UI thread that created the view model.
     /// </summary>
-    public abstract class ViewModelBase : INotifyPropertyChanged
+    public abstract class ViewModelBase : ObservableObject
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
         /// <summary>
         /// The application's dispatcher, else that of the creating thread.
         /// </summary>
         protected Dispatcher Dispatcher { get; } = Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
-
-        protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 }
 
