@@ -44,6 +44,7 @@ namespace AlriRa.Windows.Markup
 
                     // Unloaded detaches the size handler until the grid is loaded again.
                     grid.Unloaded += UniformGrid_Unloaded;
+                    grid.Loaded += UniformGrid_Loaded;
                     grid.SizeChanged += UniformGrid_SizeChanged;
                     // On first use ActualHeight or ActualWidth is usually 0, which gives 1; the
                     // SizeChanged handler then corrects the value.
@@ -88,13 +89,10 @@ namespace AlriRa.Windows.Markup
         private void UniformGrid_Unloaded(object sender, RoutedEventArgs e)
         {
             (sender as UniformGrid)!.SizeChanged -= UniformGrid_SizeChanged;
-            (sender as UniformGrid)!.Loaded -= UniformGrid_Loaded;
-            (sender as UniformGrid)!.Loaded += UniformGrid_Loaded;
         }
 
         private void UniformGrid_Loaded(object sender, RoutedEventArgs e)
         {
-            (sender as UniformGrid)!.Loaded -= UniformGrid_Loaded;
             (sender as UniformGrid)!.SizeChanged -= UniformGrid_SizeChanged;
             (sender as UniformGrid)!.SizeChanged += UniformGrid_SizeChanged;
         }
