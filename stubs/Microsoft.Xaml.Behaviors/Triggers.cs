@@ -209,8 +209,7 @@ namespace Microsoft.Xaml.Behaviors
 
     /// <summary>
     /// Calls the public parameterless instance method named <see cref="MethodName"/> of
-    /// <see cref="TargetObject"/> when invoked (of the associated element's DataContext when no
-    /// target is set); for a delegate target, "Invoke" calls the delegate.
+    /// <see cref="TargetObject"/> when invoked; for a delegate target, "Invoke" calls the delegate.
     /// </summary>
     public sealed class CallMethodAction : TriggerAction
     {
@@ -234,7 +233,7 @@ namespace Microsoft.Xaml.Behaviors
 
         protected override void Invoke(object parameter)
         {
-            object target = TargetObject ?? (AssociatedObject as FrameworkElement)?.DataContext;
+            object target = TargetObject;
             if (target is null || string.IsNullOrEmpty(MethodName))
             {
                 return;
