@@ -1,7 +1,6 @@
 // Namespaces that files import while nothing of theirs is used; the declarations keep the
 // usings valid.
 namespace AlriRa.Student.Models.Message { }
-namespace AlriRa.Student.Views { }
 namespace AlriRa.QCloud.TIM.LiveMessaging { }
 
 namespace AlriRa.Student.Models.Preparing {
