@@ -44,22 +44,6 @@ namespace AlriRa.Teacher.ViewModels.LoginRegister
             }
         }
 
-        private string wrongInfo;
-        /// <summary>
-        /// 警告信息
-        /// </summary>
-        public string WrongInfo
-        {
-            get => wrongInfo;
-            set
-            {
-                if (string.Equals(wrongInfo, value, StringComparison.Ordinal))
-                    return;
-                wrongInfo = value;
-                OnPropertyChanged();
-            }
-        }
-
         private string cellPhone;
         /// <summary>
         /// 手机号
@@ -845,7 +829,6 @@ namespace AlriRa.Teacher.ViewModels.LoginRegister
         /// </summary>
         private bool ErrorMessageReturn(string errorMsg)
         {
-            WrongInfo = errorMsg;
             snackbar?.MessageQueue?.Enqueue(errorMsg, null, null, null, false, true, TimeSpan.FromSeconds(3));
             return false;
         }

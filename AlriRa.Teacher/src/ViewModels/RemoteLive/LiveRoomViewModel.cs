@@ -82,21 +82,6 @@ namespace AlriRa.Teacher.ViewModels.RemoteLive
             }
         }
 
-        private bool isMuteAll;
-        /// <summary>
-        /// 是否全员禁言
-        /// </summary>
-        public bool IsMuteAll
-        {
-            get { return isMuteAll; }
-            private set
-            {
-                if (isMuteAll == value) return;
-                isMuteAll = value;
-                OnPropertyChanged(nameof(IsMuteAll));
-            }
-        }
-
         public RelayCommand SendMessageCommand { get; }
 
         /// <summary>
@@ -240,8 +225,7 @@ namespace AlriRa.Teacher.ViewModels.RemoteLive
         /// </summary>
         public void MuteMsgMember(string mode)
         {
-            IsMuteAll = mode == "Mute";
-            LiveIMManager.SendCmdMsg(CmdType.MuteAll, string.Empty, IsMuteAll ? "1" : "0");
+            LiveIMManager.SendCmdMsg(CmdType.MuteAll, string.Empty, mode == "Mute" ? "1" : "0");
         }
 
         /// <summary>
