@@ -1196,6 +1196,7 @@ namespace AlriRa.Teacher.ViewModels.PersonalCenter
             // overwrites the static field.
             personalCenterViewModel = this;
             InitCommand();
+            InitSchools();
             // GetArea is async void. The constructor returns before the province list has loaded.
             GetArea();
             // The lambda reads the timerCode1 field when it ticks, after this assignment has
@@ -1670,12 +1671,12 @@ namespace AlriRa.Teacher.ViewModels.PersonalCenter
             {
                 // IndexOf gives -1 when the stored province is not in the list. The dependent
                 // lists and indices are then cleared so cities of another province are not shown.
-                SelectedProvinceIndex = Provinces?.IndexOf(UserInfo.TeacherProvince) ?? -1;
+                SelectedProvinceIndex = Provinces.IndexOf(UserInfo.TeacherProvince);
                 if(SelectedProvinceIndex<0)
                 {
                     SelectedLevelCityIndex = -1;
-                    LevelCities?.Clear();
-                    CountryCities?.Clear();
+                    LevelCities.Clear();
+                    CountryCities.Clear();
                     SelectedCountryCityIndex = -1;
                 }
             }
@@ -2210,8 +2211,7 @@ namespace AlriRa.Teacher.ViewModels.PersonalCenter
 
             if (requestResult.IsSuccess)
             {
-                // The six collections are created only here. Until a successful province response
-                // arrives, Provinces and the other lists are null.
+                // A successful province response replaces the six collections, empty until then.
                 InitSchools();
                 for (int index = 0; index < data.Count; index++)
                 {

@@ -1491,6 +1491,7 @@ namespace AlriRa.Student.ViewModels.PersonalCenter
             _personalCenterViewModel = this;
             InitCommand();
             GetSubjects();
+            InitSchools();
             GetArea();
             // The tick lambdas read the timerCode1 and timerCode2 fields when each tick fires, not
             // when the lambda is created. By then the fields hold the returned timers, so the
@@ -2312,14 +2313,14 @@ namespace AlriRa.Student.ViewModels.PersonalCenter
                 case "AreaPopup":
                     // When the saved province is found, the method returns and the city and county
                     // lists stay as they are. Only an unknown province clears the lower levels.
-                    SelectedProvinceIndex = Provinces?.IndexOf(UserInfo.StudentProvince) ?? -1;
+                    SelectedProvinceIndex = Provinces.IndexOf(UserInfo.StudentProvince);
                     if (SelectedProvinceIndex >= 0)
                     {
                         return;
                     }
                     SelectedLevelCityIndex = -1;
-                    LevelCities?.Clear();
-                    CountryCities?.Clear();
+                    LevelCities.Clear();
+                    CountryCities.Clear();
                     SelectedCountryCityIndex = -1;
                     break;
                 case "SubjectsPopup":
@@ -2489,8 +2490,7 @@ namespace AlriRa.Student.ViewModels.PersonalCenter
             var ji = areaRtn.Data as JArray;
             if (areaRtn.IsSuccess)
             {
-                // The six collections are created only after a successful response. Until then
-                // Provinces and the other lists are null.
+                // A successful response replaces the six collections, empty until then.
                 InitSchools();
                 for (int i = 0; i < ji.Count; i++)
                 {
