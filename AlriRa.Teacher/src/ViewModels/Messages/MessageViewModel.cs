@@ -79,7 +79,7 @@ namespace AlriRa.Teacher.ViewModels.Messages
 
         public MessageViewModel()
         {
-            Tabs = new ReadOnlyCollection<MessageInfoModel>(new[] { MessageType.StudentStatus, MessageType.SchoolDynamic, MessageType.SystemMsg }
+            Tabs = new ReadOnlyCollection<MessageInfoModel>(TabTypes
                 .Select(type => new MessageInfoModel { Title = type.ToDescription() ?? type.ToString() })
                 .ToArray());
             SelectedCommand = new DelegateCommand<int?>(index => OnSelected(index ?? -1));
@@ -114,14 +114,11 @@ namespace AlriRa.Teacher.ViewModels.Messages
         }
 
         /// <summary>
-        /// 页签对应的通知类别
+        /// 页签对应的通知类别，按页签的顺序
         /// </summary>
-        internal static MessageType GetMessageType(int index) => index switch
-        {
-            0 => MessageType.StudentStatus,
-            1 => MessageType.SchoolDynamic,
-            _ => MessageType.SystemMsg,
-        };
+        private static readonly MessageType[] TabTypes = { MessageType.StudentStatus, MessageType.SchoolDynamic, MessageType.SystemMsg };
+
+        internal static MessageType GetMessageType(int index) => TabTypes[index];
 
         private async void OnSelected(int index)
         {
