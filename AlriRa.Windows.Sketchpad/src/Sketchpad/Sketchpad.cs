@@ -93,7 +93,7 @@ public class Sketchpad : ItemsControl
     {
         // A Reset (e.g. a new ItemsSource) carries no old items, so the loaded list is compared
         // with the current items instead of reading the change arguments.
-        var current = Items.OfType<SketchpadObject>().Distinct<SketchpadObject>(ReferenceEqualityComparer.Instance).ToList();
+        var current = Items.OfType<SketchpadObject>().ToList();
 
         for (var i = _loaded.Count - 1; i >= 0; i--)
         {
