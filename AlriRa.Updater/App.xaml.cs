@@ -458,7 +458,15 @@ namespace AlriRa.Updater
                             ErrorDialog = false,
                         };
 
-                        Process.Start(processInfo)?.Dispose();
+                        try
+                        {
+                            Process.Start(processInfo)?.Dispose();
+                        }
+                        catch (System.ComponentModel.Win32Exception exception) when (exception.NativeErrorCode == 1223)
+                        {
+                            // ERROR_CANCELLED: the user declined the elevation prompt. The file is skipped, so
+                            // the change still completes instead of being replayed on the next start.
+                        }
                     }
                 }
             }

@@ -79,14 +79,22 @@ namespace AlriRa.Updater
                     var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, item);
                     if (System.IO.File.Exists(file))
                     {
-                        _ = Process.Start(new ProcessStartInfo
+                        try
                         {
-                            Verb = "runas",
-                            FileName = file,
-                            WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
-                            UseShellExecute = true,
-                            ErrorDialog = false
-                        });
+                            _ = Process.Start(new ProcessStartInfo
+                            {
+                                Verb = "runas",
+                                FileName = file,
+                                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                                UseShellExecute = true,
+                                ErrorDialog = false
+                            });
+                        }
+                        catch (System.ComponentModel.Win32Exception e) when (e.NativeErrorCode == 1223)
+                        {
+                            // ERROR_CANCELLED: the user declined the elevation prompt. The file is skipped, so
+                            // the change still completes instead of being replayed on the next start.
+                        }
                     }
                 }
             }
