@@ -1864,6 +1864,7 @@ namespace AlriRa.Student.ViewModels.Lessoning
                 {
                     if (IsIntervalStrategy || IsEnterRoomStrategy)
                     {
+                        IsMuted = IntervalDispatcherTimer?.IsEnabled == true || EnterRoomDispatcherTimer?.IsEnabled == true;
                     }
                     else
                     {
