@@ -309,14 +309,15 @@ namespace System.Security.Cryptography
         {
             var relativePaths = GetHashes(catalogFile, out var catalogVersion, out var catalogInfos);
             var catalogHashAlgorithms = GetCatalogHashAlgorithms(catalogVersion);
-            var fileHashes = GetHashes(paths);
+            using var context = new HashAlgorithmContext(catalogHashAlgorithms);
+            var fileHashes = GetHashes(context, paths);
 
             return new CatalogInfo(CompareDictionaries(relativePaths, fileHashes, out var misses, out var mismatches),
                 catalogFile, catalogHashAlgorithms, Signing.GetSignature(catalogFile),
                 misses, mismatches, catalogInfos, fileHashes, relativePaths, null);
         }
 
-        public static Dictionary<string, string> GetHashes(params string[] paths)
+        public static Dictionary<string, string> GetHashes(HashAlgorithmContext context, params string[] paths)
         {
             var fileHashes = new Dictionary<string, string>(StringComparer.CurrentCultureIgnoreCase);
             foreach (var path in paths)
@@ -324,14 +325,14 @@ namespace System.Security.Cryptography
                 var di = new DirectoryInfo(path);
                 if (di.Exists)
                 {
-                    CalcHashFromFile(di.FullName, di, fileHashes, false);
+                    CalcHashFromFile(di.FullName, di, fileHashes, false, context);
                 }
                 else
                 {
                     var fi = new FileInfo(path);
                     if (fi.Exists)
                     {
-                        CalcHashFromFile(null, fi, fileHashes);
+                        CalcHashFromFile(null, fi, fileHashes, context);
                     }
                 }
             }
@@ -439,7 +440,8 @@ namespace System.Security.Cryptography
         {
             var relativePaths = GetHashes(catalogFile, out var catalogVersion, out var catalogInfos);
             var catalogHashAlgorithms = GetCatalogHashAlgorithms(catalogVersion);
-            var fileHashes = GetHashes(directory);
+            using var context = new HashAlgorithmContext(catalogHashAlgorithms);
+            var fileHashes = GetHashes(directory, context);
 
             return new CatalogInfo(CompareDictionaries(relativePaths, fileHashes, out var misses, out var mismatches),
                 catalogFile, catalogHashAlgorithms, Signing.GetSignature(catalogFile),
@@ -467,14 +469,14 @@ namespace System.Security.Cryptography
                 }
             }
         }
-        private static Dictionary<string, string> GetHashes(string directory)
+        private static Dictionary<string, string> GetHashes(string directory, HashAlgorithmContext context)
         {
             var fileHashes = new Dictionary<string, string>(StringComparer.CurrentCultureIgnoreCase);
-            CalcHashFromFile(directory, new DirectoryInfo(directory), fileHashes, true);
+            CalcHashFromFile(directory, new DirectoryInfo(directory), fileHashes, true, context);
 
             return fileHashes;
         }
-        private static void CalcHashFromFile(string relativeTo, DirectoryInfo directoryToHash, Dictionary<string, string> fileHashes, bool selfSigned)
+        private static void CalcHashFromFile(string relativeTo, DirectoryInfo directoryToHash, Dictionary<string, string> fileHashes, bool selfSigned, HashAlgorithmContext context)
         {
             var children = directoryToHash.GetDirectories("*");
             foreach (var di in children)
@@ -489,26 +491,26 @@ namespace System.Security.Cryptography
                     }
                     else
                     {
-                        CalcHashFromFile(relativeTo, di, fileHashes, selfSigned);
+                        CalcHashFromFile(relativeTo, di, fileHashes, selfSigned, context);
                     }
                 }
                 else
                 {
-                    CalcHashFromFile(relativeTo, di, fileHashes, selfSigned);
+                    CalcHashFromFile(relativeTo, di, fileHashes, selfSigned, context);
                 }
             }
 
             var files = directoryToHash.GetFiles("*.*");
             foreach (var fi in files)
             {
-                CalcHashFromFile(relativeTo, fi, fileHashes);
+                CalcHashFromFile(relativeTo, fi, fileHashes, context);
             }
         }
 
-        private static void CalcHashFromFile(string relativeTo, FileInfo fileToHash, Dictionary<string, string> fileHashes)
+        private static void CalcHashFromFile(string relativeTo, FileInfo fileToHash, Dictionary<string, string> fileHashes, HashAlgorithmContext context)
         {
             var fullName = fileToHash.FullName;
-            var hash = fileToHash.Length == 0 ? string.Empty : CalcHash(fullName);
+            var hash = fileToHash.Length == 0 ? string.Empty : context.CalcHash(fullName);
             var relativePath = relativeTo == null ? fileToHash.Name : Path.GetRelativePath(relativeTo, fullName);
 
             fileHashes.Add(relativePath, hash);
