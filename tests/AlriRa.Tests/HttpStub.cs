@@ -17,6 +17,9 @@ internal sealed class HttpStub : IDisposable
 
     public string Url { get; }
 
+    /// <summary>Answers with gzip-compressed bodies.</summary>
+    public bool Gzip { get; init; }
+
     public HttpStub(params (int Status, string Body)[] responses)
     {
         this.responses = new Queue<(int, string)>(responses);
@@ -55,6 +58,16 @@ internal sealed class HttpStub : IDisposable
                 }
             }
             byte[] bytes = Encoding.UTF8.GetBytes(text);
+            if (Gzip)
+            {
+                var compressed = new MemoryStream();
+                using (var gzip = new System.IO.Compression.GZipStream(compressed, System.IO.Compression.CompressionLevel.Fastest))
+                {
+                    gzip.Write(bytes);
+                }
+                bytes = compressed.ToArray();
+                context.Response.AddHeader("Content-Encoding", "gzip");
+            }
             context.Response.StatusCode = status;
             context.Response.ContentType = "application/json; charset=utf-8";
             await context.Response.OutputStream.WriteAsync(bytes);

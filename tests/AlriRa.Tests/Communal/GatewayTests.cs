@@ -50,6 +50,16 @@ public class GatewayTests
     }
 
     [Fact]
+    public async Task A_compressed_answer_is_read_as_json()
+    {
+        using var server = new HttpStub((200, """{"code":200,"message":"ok","data":{"name":"x"}}""")) { Gzip = true };
+
+        RequestResult<Named> result = await GatewayFactory.GetAsync<Named>(server.Url + "user");
+
+        Assert.Equal("x", result.Data?.Name);
+    }
+
+    [Fact]
     public async Task A_refused_token_reaches_the_provider_and_the_error_answer_is_returned()
     {
         using var server = new HttpStub((401, """{"code":401,"message":"expired"}"""));

@@ -320,7 +320,7 @@ namespace AlriRa.Net.Gateways
         {
             private readonly IAuthorizationProvider provider;
 
-            public GatewayClientHandler(IAuthorizationProvider provider) : base(new HttpClientHandler())
+            public GatewayClientHandler(IAuthorizationProvider provider) : base(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.All })
             {
                 this.provider = provider;
             }
