@@ -105,8 +105,6 @@ namespace AlriRa.Teacher.Views.Teaching.Remotely
             }
             catch
             {
-                // Unlike the other windows, a failed DragMove is rethrown here.
-                throw;
             }
         }
     }
