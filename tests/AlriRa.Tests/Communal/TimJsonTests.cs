@@ -3,6 +3,7 @@ using BindingFlags = System.Reflection.BindingFlags;
 using AlriRa.Live.Messenger;
 using AlriRa.Live.Messenger.Messaging;
 using AlriRa.QCloud.TIM;
+using AlriRa.QCloud.TIM.Grouping;
 using AlriRa.QCloud.TIM.Messaging;
 
 namespace AlriRa.Tests.Communal;
@@ -48,6 +49,17 @@ public class TimJsonTests
         Assert.Equal(new[] { "u1", "u2" }, received.UserIDs);
         Assert.Null(((object)null).Stringify());
         Assert.Null("not json".Parse<LiveMessage>());
+    }
+
+    [Fact]
+    public void Group_parameters_send_custom_group_fields_and_every_member_to_delete()
+    {
+        var create = new CreateGroupParameter("room1", "class") { CustomInfos = new() { new CustomGroupInfo("k", "v") } };
+        var delete = new DeleteGroupMemberParameter("room1", "u1");
+
+        Assert.Contains("\"group_info_custom_string_info_key\":\"k\"", create.Stringify());
+        Assert.Equal(new[] { "u1" }, delete.Identifiers);
+        Assert.Null(delete.UserData);
     }
 
     [Fact]

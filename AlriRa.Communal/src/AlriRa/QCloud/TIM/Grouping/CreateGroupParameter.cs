@@ -66,7 +66,7 @@ namespace AlriRa.QCloud.TIM.Grouping
         /// 群自定义字段。
         /// </summary>
         [JsonProperty("create_group_param_custom_info")]
-        public List<CustomGroupMemberInfo> CustomInfos { get; set; }
+        public List<CustomGroupInfo> CustomInfos { get; set; }
 
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace AlriRa.QCloud.TIM.Grouping
             Identifiers = identifiers;
         }
 
-        public DeleteGroupMemberParameter(string id, string userData, params string[] identifiers)
+        public DeleteGroupMemberParameter(string id, string userData, string[] identifiers)
         {
             ID = id;
             UserData = userData;
