@@ -20,9 +20,9 @@ namespace AlriRa.Windows.Data
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             string? input = value as string;
-            // Unparsable input leaves the source unchanged instead of writing null. Parsing
+            // Empty text writes null; other unparsable input leaves the source unchanged. Parsing
             // follows the current thread culture, not the binding culture.
-            return input == null || !double.TryParse(input, out double result) ? Binding.DoNothing : result;
+            return input is "" ? null : input == null || !double.TryParse(input, out double result) ? Binding.DoNothing : result;
         }
     }
 }
