@@ -32,11 +32,9 @@ public static class UIElementExtensions
     /// <param name="element">要操作的元素。</param>
     public static void ClearHoldValue(this UIElement element, DependencyProperty dp)
     {
-        // The hold value is an animation, so it must be removed first; ClearValue alone would
-        // leave the animated value in effect.
+        // The hold value is an animation, so removing it brings back the property's own value;
+        // ClearValue would leave the animated value in effect and drop an unrelated local value.
         element.BeginAnimation(dp, null);
-        // Also drops any local value, so the property falls back to its style or default.
-        element.ClearValue(dp);
     }
 
     #endregion
