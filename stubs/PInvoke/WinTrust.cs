@@ -176,13 +176,8 @@ namespace PInvoke
 
         /// <summary>
         /// pcbHash is in/out: it carries the buffer size in and the hash size out. Call first with
-        /// pbHash IntPtr.Zero to learn the size.
+        /// pbHash IntPtr.Zero to learn the size. The hash algorithm is hCatAdmin's.
         /// </summary>
-        [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true)]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        public static extern bool CryptCATAdminCalcHashFromFileHandle(IntPtr hFile, out int pcbHash, IntPtr pbHash, int dwFlags);
-
-        /// <summary>As CryptCATAdminCalcHashFromFileHandle, with the hash algorithm of hCatAdmin.</summary>
         [DllImport("wintrust.dll", ExactSpelling = true, SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool CryptCATAdminCalcHashFromFileHandle2(IntPtr hCatAdmin, IntPtr hFile, out int pcbHash, IntPtr pbHash, int dwFlags);

@@ -561,59 +561,5 @@ namespace System.Security.Cryptography
                     throw new InvalidOperationException("Found duplicate file member in catalog: " + pwszLine);
             }
         }
-
-        private static string CalcHash(this string fileName)
-        {
-            // GENERIC_READ, FILE_SHARE_READ | FILE_SHARE_WRITE | FILE_SHARE_DELETE, OPEN_EXISTING, FILE_ATTRIBUTE_NORMAL
-            IntPtr hFile = CreateFile(fileName, 0x80000000u, 7u, 0u, 3u, 0x80u, IntPtr.Zero);
-            if (hFile == INVALID_HANDLE_VALUE)
-            {
-                throw new InvalidOperationException($"Unable to read file \"{fileName}\" to hash.", new Win32Exception());
-            }
-
-            try
-            {
-                if (!CryptCATAdminCalcHashFromFileHandle(hFile, out var size, IntPtr.Zero, 0))
-                {
-                    throw new InvalidOperationException($"Unable to create file \"{fileName}\" hash.", new Win32Exception());
-                }
-
-                IntPtr pbHash = Marshal.AllocHGlobal(size);
-
-                if (!CryptCATAdminCalcHashFromFileHandle(hFile, out size, pbHash, 0))
-                {
-                    throw new InvalidOperationException($"Unable to create file \"{fileName}\" hash.", new Win32Exception());
-                }
-
-                try
-                {
-                    var raw = new byte[size];
-
-                    Marshal.Copy(pbHash, raw, 0, size);
-
-                    return raw.ToHexString();
-                }
-                finally
-                {
-                    Marshal.FreeHGlobal(pbHash);
-                }
-            }
-            finally
-            {
-                CloseHandle(hFile);
-            }
-        }
-
-        private static string ToHexString(this byte[] rawData)
-        {
-            int length = rawData.Length;
-
-            var builder = new StringBuilder(length * 2);
-
-            for (int i = 0; i < length; i++)
-                builder.Append($"{rawData[i]:X2}");
-
-            return builder.ToString();
-        }
     }
 }
